@@ -476,6 +476,65 @@ namespace DataLayer.Entities {
 	}
 	#endregion Dvr
 
+	#region Group
+
+	[System.Serializable]
+	public class Group : INotifyPropertyChanged {
+		#region - Properties -
+
+		#region GroupID \ int \ default
+
+		private int m_GroupID;
+		public int GroupID {
+			get {
+				return m_GroupID;
+			}
+			set {
+				m_GroupID = value;
+			}
+		}
+		#endregion GroupID \ int \ default
+
+		#region Name \ string \ default
+
+		private string m_Name;
+		public string Name {
+			get {
+				return m_Name;
+			}
+			set {
+				m_Name = value;
+			}
+		}
+		#endregion Name \ string \ default
+
+		#region Description \ string \ default
+
+		private string m_Description;
+		public string Description {
+			get {
+				return m_Description;
+			}
+			set {
+				m_Description = value;
+			}
+		}
+		#endregion Description \ string \ default
+		#endregion - Properties -
+		#region - INPC -
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected void OnPropertyChanged(string name) {
+			PropertyChangedEventHandler handler = PropertyChanged;
+			if (handler != null) {
+				handler(this, new PropertyChangedEventArgs(name));
+			}
+		}
+		#endregion - INPC -
+	}
+	#endregion Group
+
 	#region GpsRect
 
 	/// <summary>
