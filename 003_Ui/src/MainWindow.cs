@@ -17,7 +17,6 @@ using System.ServiceModel.Dispatcher;
 using UiToolkit.Windows;
 using TimeLine = Ui.Controls.TimeLine;
 using EventTimeLine = Ui.Controls.EventTimeLine;
-using PlayerGpsControl = Ui.Controls.PlayerGpsControl;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 using ComboBox = System.Windows.Controls.ComboBox;
