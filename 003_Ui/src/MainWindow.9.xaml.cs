@@ -21,7 +21,6 @@ using System.Xml.Serialization;
 using System.Drawing.Printing;
 using System.Windows.Markup;
 using System.ComponentModel.Design;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media.Effects;
 using Ui.Controls;
 using UiToolkit.Windows;
