@@ -4,4 +4,11 @@ namespace Ui.Systems
     /// Raise before changing context of objects.
     /// </summary>
     public delegate void IndexChangedEventHandler(object sender, IndexChangedEventArgs e);
+
+    /// <summary>
+    /// Event data for IndexChangedEventHandler.
+    /// </summary>
+    public class IndexChangedEventArgs : System.EventArgs
+    {
+    }
 }
