@@ -1,0 +1,11 @@
+namespace UiToolkit.Controls
+{
+    /// <summary>
+    /// The two ends of a save range.
+    /// </summary>
+    public enum SaveThumbType
+    {
+        Start,
+        End
+    }
+}
