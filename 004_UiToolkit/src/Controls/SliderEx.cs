@@ -445,7 +445,9 @@ namespace UiToolkit.Controls
                 {
                     continue;
                 }
-                // The slider's Ticks are its snap points; the bars draw every TickFrequency.
+                // The slider's Ticks are its snap points; the bars draw every TickFrequency, once
+                // a scale has been given.
+                tickBar.Visibility = _TickBarMaximum > 0 ? Visibility.Visible : Visibility.Hidden;
                 tickBar.Ticks = null;
                 tickBar.Minimum = 0;
                 tickBar.Maximum = _TickBarMaximum;
