@@ -650,41 +650,41 @@ namespace Ui
            	string retValue = string.Empty;
             switch (resolutionType)
             {
-                case (int)DvrChannelResolution.PAL_UNKNOW:
+                case (int)ResolutionType.SYNC_RES_UNKNOW:
                     retValue = STR_RESOLUTION_UNKNOWN;
                     break;
-                case (int)DvrChannelResolution.PAL_D1:
-                case (int)DvrChannelResolution.NTSC_D1:
+                case (int)ResolutionType.SYNC_RES_4CIF_P:
+                case (int)ResolutionType.SYNC_RES_4CIF_N:
                     retValue = STR_RESOLUTION_D1;
                     break;
-                case (int)DvrChannelResolution.PAL_TWO_CIF:
-                case (int)DvrChannelResolution.NTSC_TWO_CIF:
+                case (int)ResolutionType.SYNC_RES_2CIF_P:
+                case (int)ResolutionType.SYNC_RES_2CIF_N:
                     retValue = STR_RESOLUTION_2CIF;
                     break;
-                case (int)DvrChannelResolution.PAL_CIF:
-                case (int)DvrChannelResolution.NTSC_CIF:
+                case (int)ResolutionType.SYNC_RES_CIF_P:
+                case (int)ResolutionType.SYNC_RES_CIF_N:
                     retValue = STR_RESOLUTION_CIF;
                     break;
-                case (int)DvrChannelResolution.PAL_QCIF:
-                case (int)DvrChannelResolution.NTSC_QCIF:
+                case (int)ResolutionType.SYNC_RES_QCIF_P:
+                case (int)ResolutionType.SYNC_RES_QCIF_N:
                     retValue = STR_RESOLUTION_QCIF;
                     break;
-                case (int)DvrChannelResolution.RESO_640_480:
+                case (int)ResolutionType.SYNC_RES_VGA:
                     retValue = STR_RESOLUTION_VGA;
                     break;
-                case (int)DvrChannelResolution.RESO_1024_768:
+                case (int)ResolutionType.SYNC_RES_XGA:
                     retValue = STR_RESOLUTION_XGA;
                     break;
-                case (int)DvrChannelResolution.RESO_1280_720:
+                case (int)ResolutionType.SYNC_RES_HD720:
                     retValue = STR_RESOLUTION_HD720;
                     break;
-                case (int)DvrChannelResolution.RESO_1280_1024:
+                case (int)ResolutionType.SYNC_RES_SXGA:
                     retValue = STR_RESOLUTION_SXGA;
                     break;
-                case (int)DvrChannelResolution.RESO_1920_1080:
+                case (int)ResolutionType.SYNC_RES_HD1080:
                     retValue = STR_RESOLUTION_HD1080;
                     break;
-                case (int)DvrChannelResolution.RESO_MAX:
+                case (int)ResolutionType.SYNC_RES_MAX:
                     retValue = STR_RESOLUTION_MAX;
                     break;
             }
@@ -692,27 +692,27 @@ namespace Ui
         }
 
         /// <summary>
-        /// Colour for a recorder status. FAN_ERROR and NO_DATA share the same red. Unmatched values
-        /// stay transparent. A new brush is created on each call.
+        /// Colour for a diskmap record status. Event and motion recordings share the same red.
+        /// Unmatched values stay transparent. A new brush is created on each call.
         /// </summary>
         public static Brush GetRecordStatusBrush(uint recordStatusType)
         {
             Brush color = Brushes.Transparent;
             switch (recordStatusType)
             {
-                case (uint)DvrIOType.OK:
+                case (uint)RECORD_STATUS_T_P2.RECORD_STATUS_PADDING_SPACE:
                     color =  new SolidColorBrush(Color.FromRgb(96, 187, 70)); // CMS use
                     break;
 
-                case (uint)DvrIOType.FAN_ERROR:
+                case (uint)RECORD_STATUS_T_P2.RECORD_STATUS_EVENT:
                     color =  new SolidColorBrush(Color.FromRgb(240, 79, 49)); // CMS use
                     break;
 
-                case (uint)DvrIOType.NO_DATA:
+                case (uint)RECORD_STATUS_T_P2.RECORD_STATUS_MOTION:
                     color =  new SolidColorBrush(Color.FromRgb(240, 79, 49)); // CMS use
                     break;
 
-                case (uint)DvrIOType.NO_VIDEO:
+                case (uint)RECORD_STATUS_T_P2.RECORD_STATUS_FILLER:
                     color =  Brushes.Blue; // CMS use
                     break;
             }
@@ -734,7 +734,7 @@ namespace Ui
                     if (extType < MIN_ALARM_IN_NO || extType > MAX_ALARM_IN_NO)
                         colorType = BrushConfigureType.NONE;
                     else
-                        colorType = (BrushConfigureType)((uint)BrushConfigureType.INPUT1 + extType);
+                        colorType = (BrushConfigureType)((uint)BrushConfigureType.ALARM_EVENT_RW + extType);
                     break;
                 case (uint)EvtKind.EVT_ALARM_IN:
                 case (uint)EvtKind.EVT_VLOSS:
@@ -786,14 +786,14 @@ namespace Ui
             Brush color = Brushes.Transparent;
             switch ((uint)configureTpe)
             {
-                case (uint)BrushConfigureType.INPUT1:
-                case (uint)BrushConfigureType.INPUT2:
-                case (uint)BrushConfigureType.INPUT3:
-                case (uint)BrushConfigureType.INPUT4:
-                case (uint)BrushConfigureType.INPUT5:
-                case (uint)BrushConfigureType.INPUT6:
-                case (uint)BrushConfigureType.INPUT7:
-                case (uint)BrushConfigureType.INPUT8:
+                case (uint)BrushConfigureType.ALARM_EVENT_RW:
+                case (uint)BrushConfigureType.ALARM_EVENT_YW:
+                case (uint)BrushConfigureType.ALARM_EVENT_LT:
+                case (uint)BrushConfigureType.ALARM_EVENT_RT:
+                case (uint)BrushConfigureType.ALARM_EVENT_SA:
+                case (uint)BrushConfigureType.ALARM_EVENT_BK:
+                case (uint)BrushConfigureType.ALARM_EVENT_FD:
+                case (uint)BrushConfigureType.ALARM_EVENT_RD:
                 case (uint)BrushConfigureType.EVENT_IGN:
                     color = new SolidColorBrush(Color.FromRgb(240, 79, 49));
                     break;
@@ -990,13 +990,13 @@ namespace Ui
                 case (int)GraphType.Accel:
                     switch (extType)
                     {
-                        case (int)Accel.ACCEL_X:
+                        case (int)AccelType.X:
                             strlegendText = LEGEND_ACCEL_X;
                             break;
-                        case (int)Accel.ACCEL_Y:
+                        case (int)AccelType.Y:
                             strlegendText = LEGEND_ACCEL_Y;
                             break;
-                        case (int)Accel.ACCEL_Z:
+                        case (int)AccelType.Z:
                             strlegendText = LEGEND_ACCEL_Z;
                             break;
                     }
@@ -1010,10 +1010,10 @@ namespace Ui
                 case (int)GraphType.Temperature:
                     switch (extType)
                     {
-                        case (int)Temperature.TEMP_SYSTEM:
+                        case (int)TemperatureType.System:
                             strlegendText = LEGEND_TEMP_SYSTEM;
                             break;
-                        case (int)Temperature.TEMP_HDD:
+                        case (int)TemperatureType.HDD:
                             strlegendText = LEGEND_TEMP_HDD;
                             break;
                     }
@@ -1070,13 +1070,13 @@ namespace Ui
                 case (int)GraphType.Accel:
                     switch (extType)
                     {
-                        case (int)Accel.ACCEL_X:
+                        case (int)AccelType.X:
                             strlineColor = Brushes.Red;
                             break;
-                        case (int)Accel.ACCEL_Y:
+                        case (int)AccelType.Y:
                             strlineColor = Brushes.Yellow;
                             break;
-                        case (int)Accel.ACCEL_Z:
+                        case (int)AccelType.Z:
                             strlineColor = Brushes.Blue;
                             break;
                     }
@@ -1090,10 +1090,10 @@ namespace Ui
                 case (int)GraphType.Temperature:
                     switch (extType)
                     {
-                        case (int)Temperature.TEMP_SYSTEM:
+                        case (int)TemperatureType.System:
                             strlineColor = Brushes.Green;
                             break;
-                        case (int)Temperature.TEMP_HDD:
+                        case (int)TemperatureType.HDD:
                             strlineColor = Brushes.Yellow;
                             break;
                     }

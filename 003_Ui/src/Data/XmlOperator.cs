@@ -282,9 +282,9 @@ namespace Ui.Data
                 try
                 {
                     // Enum.Parse throws for any element name that is not a member, and the catch
-                    // below then skips that element. The None member is never stored.
+                    // below then skips that element. The NONE member is never stored.
                     BrushConfigureType bType = (BrushConfigureType)Enum.Parse(typeof(BrushConfigureType), childNode.Name);
-                    if (bType == BrushConfigureType.None)
+                    if (bType == BrushConfigureType.NONE)
                     {
                         continue;
                     }

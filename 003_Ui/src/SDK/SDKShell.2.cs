@@ -7,9 +7,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using DataLayer.Entities;
-using Ui.SDK.PropertyClass;
-using UiToolkit;
-using WPFToolkit;
 
 namespace Ui.SDK
 {
@@ -425,7 +422,7 @@ namespace Ui.SDK
                     Device deviceTemp = Share.CreateLocalFileDevice(deviceKey);
                     // The recursive call passes a null callback, so it cannot start another
                     // background merge.
-                    List<DISKMAP_T_P2> dayDiskmapList = OpenDeviceSearchDiskmap(deviceTemp, startDateTime, endDateTime, dwScaleType, 1, 0);
+                    List<DISKMAP_T_P2> dayDiskmapList = OpenDeviceSearchDiskmap(deviceTemp, startDateTime, endDateTime, dwScaleType, null, 1, 0);
 
                     int count = dayDiskmapList.Count;
                     // Scans the child's results from last to first. An event or motion entry

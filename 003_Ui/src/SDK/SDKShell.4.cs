@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
-using Ui.Common;
 using Ui.Data;
-using Ui.Model;
-using Ui.Util;
-using Ui.View;
 
 
 namespace Ui.SDK
@@ -444,7 +440,7 @@ namespace Ui.SDK
 
             // In normal mode video and audio default to the channels that currently have a render
             // window.
-            if (ViewInfoType.NORMAL == dwStreamCtrl)
+            if (ViewInfoType.FORWARD_PLAY == dwStreamCtrl)
             {
                 dwVideoMap = GetViewInfoMap(device, dwViewMode);
                 dwAudioMap = dwVideoMap;

@@ -7,9 +7,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Threading;
 
-using Ui.Global;
 using Ui.Data;
-using Common;
 using System.Windows.Interop;
 using System.Runtime.CompilerServices;
 

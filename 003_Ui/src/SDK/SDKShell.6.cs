@@ -596,8 +596,8 @@ namespace Ui.SDK
                 META_DATA_T data = new META_DATA_T();
                 Marshal.PtrToStructure(pMetadata, data);
 
-                // Records are dropped unless they carry LUKE_MARKER and flag 16 or 4096.
-                if (data.marker != LUKE_MARKER || (data.flag != 16 && data.flag != 4096))
+                // Records are dropped unless they carry DALBEDEX_MARKER and flag 16 or 4096.
+                if (data.marker != DALBEDEX_MARKER || (data.flag != 16 && data.flag != 4096))
                 {
                     return 0;
                 }

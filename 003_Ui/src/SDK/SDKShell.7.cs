@@ -8,7 +8,6 @@ using System.Windows;
 using System.Management;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
-using Ui.UserControlEx;
 using System.Globalization;
 using DataLayer;
 using System.ComponentModel;
@@ -143,7 +142,7 @@ namespace Ui.SDK
                                         // are decoded; id 9 is acceleration, 8 is GPS, and every
                                         // other id is read as COMMON_EVENT_T, but only 10 and 15
                                         // are stored.
-                                        if (item.marker == LUKE_META_MARKER && item.event_id < 255)
+                                        if (item.marker == DALBEDEX_META_MARKER && item.event_id < 255)
                                         {
                                             DateTime new_time = Share.ConvertToDateTime(item.sec);
 
@@ -266,8 +265,8 @@ namespace Ui.SDK
                                                     // Voltage fractions are in 1/16 steps and
                                                     // temperature fractions in 1/4 steps, e.g. volt 12
                                                     // with fract 8 gives 12.50.
-                                                    double sys_volt = gCommon.sys_volt + (gCommon.sys_volt_fract / 16.0);
-                                                    double sys_volt___new = double.Parse(sys_volt.ToString("0.00"));
+                                                    double sys_volt_range = gCommon.sys_volt + (gCommon.sys_volt_fract / 16.0);
+                                                    double sys_volt___new = double.Parse(sys_volt_range.ToString("0.00"));
 
                                                     double sys_temp = gCommon.sys_temp + (gCommon.sys_temp_fract / 4.0);
                                                     double sys_temp___new = double.Parse(sys_temp.ToString("0.00"));

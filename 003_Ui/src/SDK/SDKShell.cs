@@ -1,6 +1,5 @@
 using System;
 using System.Security;
-using DalbedexApplication.Code;
 using System.Xml.Serialization;
 using System.IO;
 using DataLayer.Entities;
@@ -357,7 +356,7 @@ namespace Ui.SDK
         {
             try
             {
-                if (_DicCurrentOpenSourcePtr.ContainsKey(ModalType.DALBEDEX_HDD))
+                if (_DicCurrentOpenSourcePtr.ContainsKey(ModalType.LUKE_HDD))
                 {
                     if (LogStatusChangeHandler != null)
                     {
@@ -368,11 +367,11 @@ namespace Ui.SDK
 
                     // The handles are not removed from _DicCurrentOpenSourcePtr here, so the map
                     // still holds them after they are released.
-                    foreach (string key in _DicCurrentOpenSourcePtr[ModalType.DALBEDEX_HDD].Keys)
+                    foreach (string key in _DicCurrentOpenSourcePtr[ModalType.LUKE_HDD].Keys)
                     {
-                        value = _DicCurrentOpenSourcePtr[ModalType.DALBEDEX_HDD][key];
+                        value = _DicCurrentOpenSourcePtr[ModalType.LUKE_HDD][key];
 
-                        CloseShellSource(value, ModalType.DALBEDEX_HDD);
+                        CloseShellSource(value, ModalType.LUKE_HDD);
 
                         SdkShellReleaseSource(value);
                     }
@@ -490,12 +489,12 @@ namespace Ui.SDK
         }
 
         /// <summary>
-        /// A null device or a DVR maps to DALBEDEX_DVR, which is also the fallback for any other
-        /// type. Both single-file and multi-file devices use DALBEDEX_IMAGE.
+        /// A null device or a DVR maps to LUKE_DVR, which is also the fallback for any other
+        /// type. Both single-file and multi-file devices use LUKE_IMAGE.
         /// </summary>
         private static ModalType GetDeviceModal(Device device)
         {
-            ModalType modal = ModalType.DALBEDEX_DVR;
+            ModalType modal = ModalType.LUKE_DVR;
 
             if (device == null)
             {
@@ -505,13 +504,13 @@ namespace Ui.SDK
             switch (device.Type)
             {
                 case DeviceType.DEVICE_HDD:
-                    modal = ModalType.DALBEDEX_HDD;
+                    modal = ModalType.LUKE_HDD;
                     break;
                 case DeviceType.DEVICE_FILE:
-                    modal = ModalType.DALBEDEX_IMAGE;
+                    modal = ModalType.LUKE_IMAGE;
                     break;
                 case DeviceType.DEVICE_MULTI_FILE:
-                    modal = ModalType.DALBEDEX_IMAGE;
+                    modal = ModalType.LUKE_IMAGE;
                     break;
             }
 
@@ -537,7 +536,7 @@ namespace Ui.SDK
 
             if (device.Type == DeviceType.DEVICE_HDD)
             {
-                result.dwModal = ModalType.DALBEDEX_HDD;
+                result.dwModal = ModalType.LUKE_HDD;
 
                 if (device.Hdd != null)
                 {
@@ -546,9 +545,9 @@ namespace Ui.SDK
             }
             else if (device.Type == DeviceType.DEVICE_DVR)
             {
-                result.dwModal = ModalType.DALBEDEX_DVR;
+                result.dwModal = ModalType.LUKE_DVR;
                 CONNECT_PARAM_T value = new CONNECT_PARAM_T();
-                value.dwModal = ModalType.DALBEDEX_DVR;
+                value.dwModal = ModalType.LUKE_DVR;
 
                 if (device.Dvr != null)
                 {
@@ -567,7 +566,7 @@ namespace Ui.SDK
             }
             else if (device.Type == DeviceType.DEVICE_FILE)
             {
-                result.dwModal = ModalType.DALBEDEX_IMAGE;
+                result.dwModal = ModalType.LUKE_IMAGE;
 
                 if (device.LocalFile != null)
                 {

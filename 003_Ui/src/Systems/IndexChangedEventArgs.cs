@@ -5,3 +5,13 @@ namespace Ui.Systems
     /// </summary>
     public delegate void IndexChangedEventHandler(object sender, IndexChangedEventArgs e);
 }
+
+namespace Ui.Systems
+{
+    /// <summary>
+    /// Data of the IndexChangedEventHandler event.
+    /// </summary>
+    public class IndexChangedEventArgs : System.EventArgs
+    {
+    }
+}
