@@ -862,7 +862,7 @@ namespace Ui
                             }
                             else
                             {
-                                this._IPTOOL.RmeoveListenDevice(lbItemDevice.Dvr.IP);
+                                this._IPTOOL.RemoveListenDevice(lbItemDevice.Dvr.IP);
                             }
                         }
                     }

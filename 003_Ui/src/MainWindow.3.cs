@@ -546,7 +546,7 @@ namespace Ui
 
                 // The mask must be set before this call starts streaming, because the encoder
                 // video type is taken from it.
-                SDK.SDKShell.ViewInfoControl(playerLayout.Device, playerLayout.ViewType, ViewInfoType.MASK, SDK.Speed.SPEED_0X);
+                SDK.SDKShell.ViewInfoControl(playerLayout.Device, playerLayout.ViewType, ViewInfoType.VIEW_INFO, SDK.Speed.SPEED_0X);
 
                 // 1. 如果是 CMS、FMS，且 startup windows 選項是 Remain，則不需考慮直接 Resources Control 是否允許的問題
                 // 2. 重新登入，需判斷還有多少 Resources

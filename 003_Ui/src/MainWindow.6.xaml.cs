@@ -30,7 +30,7 @@ namespace Ui
         private void DecodedStatusChanged(object sender, StatusEventArgs e)
         {
             // Decoding warnings are ignored in origin save mode and at normal slow-play speed.
-            if (_RS_ResourceSaveMode == ResourceSaveType.OriginMode || _RS_SlowPlayMode == (int)Speed.Normal)
+            if (_RS_ResourceSaveMode == ResourceSaveType.RESOURCE_SAVE_OFF || _RS_SlowPlayMode == (int)Speed.Normal)
                 return;
 
             // This may be raised on an SDK thread, so the indicator update is marshalled to its
@@ -314,9 +314,9 @@ namespace Ui
                                 eventItem.PreviewMouseDoubleClick += new MouseButtonEventHandler(EventTreeViewItem_PrewiousMouseDoubleClick);
 
                                 AlarmEventType eventType = (AlarmEventType)Enum.Parse(typeof(AlarmEventType), ep.uiEventType.ToString());
-                                if (eventType == AlarmEventType.Undefined || eventType == AlarmEventType.META_INPUT)
+                                if (eventType == AlarmEventType.ALARM_IN || eventType == AlarmEventType.META_INPUT)
                                 {
-                                    // An undefined or META_INPUT type is regrouped by its
+                                    // An ALARM_IN or META_INPUT type is regrouped by its
                                     // extension value shifted by 20, so an extension of 3 groups
                                     // under type 23. A shifted value of 28 is skipped and never
                                     // reaches the tree. Enum.Parse throws on text that is not a
@@ -360,7 +360,7 @@ namespace Ui
                                 eventItem.PreviewMouseDoubleClick += new MouseButtonEventHandler(EventTreeViewItem_PrewiousMouseDoubleClick);
 
                                 AlarmEventType eventType = (AlarmEventType)Enum.Parse(typeof(AlarmEventType), ea.uiEventType.ToString());
-                                if (eventType == AlarmEventType.Undefined || eventType == AlarmEventType.META_INPUT)
+                                if (eventType == AlarmEventType.ALARM_IN || eventType == AlarmEventType.META_INPUT)
                                 {
                                     uint type = ea.uiExt + 20; //타입값 회피
                                     if (type == 28) continue;
@@ -393,7 +393,7 @@ namespace Ui
                                     eventItem.PreviewMouseDoubleClick += new MouseButtonEventHandler(EventTreeViewItem_PrewiousMouseDoubleClick);
 
                                     AlarmEventType eventType = (AlarmEventType)Enum.Parse(typeof(AlarmEventType), eam.uiEventType.ToString());
-                                    if (eventType == AlarmEventType.Undefined || eventType == AlarmEventType.META_INPUT)
+                                    if (eventType == AlarmEventType.ALARM_IN || eventType == AlarmEventType.META_INPUT)
                                     {
                                         uint type = eam.uiExt + 20; //타입값 회피
                                         if (type == 28) continue;

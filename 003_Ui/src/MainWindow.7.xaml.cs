@@ -936,7 +936,6 @@ namespace Ui
                     return "Reading disk...";
                 case DeviceType.DEVICE_MULTI_FILE:
                     return "Reading files...";
-                case DeviceType.DEVICE_PST:
                 default:
                     return string.Empty;
             }

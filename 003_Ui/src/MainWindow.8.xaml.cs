@@ -149,7 +149,7 @@ namespace Ui
             btnSlowPlay.IsSpecial = true;
             // From the speed keys, the indicator text changes only while a resource-save mode is
             // active.
-            if (sender is Button || _RS_ResourceSaveMode != ResourceSaveType.NONE)
+            if (sender is Button || _RS_ResourceSaveMode != ResourceSaveType.RESOURCE_SAVE_OFF)
                 PlayerSpeedIndicator.SpeedText = GetSpeedText(sp);
 
             Device d = GetDeviceBySelectedListBoxItemMethod(ViewType.PLAY_VIEW);

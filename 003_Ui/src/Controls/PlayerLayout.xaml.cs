@@ -102,7 +102,7 @@ namespace Ui.Controls
         /// </summary>
         internal void InitPlayerWindow()
         {
-            if (_ViewType == ViewType.INVALID_VIEW || (string.IsNullOrEmpty(_LocalFile) && null == _Device))
+            if (_ViewType == ViewType.NONE || (string.IsNullOrEmpty(_LocalFile) && null == _Device))
             {
                 Image.Source = Share.CreatePngImage(Properties.Resources.Intro_Screen).Source;
                 return;

@@ -355,7 +355,7 @@ namespace Ui.Data
             // This binding object is shared by all the branches below and only gets a Path and a
             // target inside one of them. A graph type that matches no branch leaves the chart with
             // only BaseTime bound.
-            if (graphType == GraphType.AlarmInput)
+            if (graphType == GraphType.Inputs)
             {
                 // The converter parameter carries the chart and the property being set, so the
                 // converter knows which target it is updating. The property in the array must
@@ -409,7 +409,7 @@ namespace Ui.Data
             BindingOperations.ClearBinding(chartControl, ChartControl.BaseTimeProperty);
 
             //===== Binding =====//
-            if (graphType == GraphType.AlarmInput)
+            if (graphType == GraphType.Inputs)
             {
                 BindingOperations.ClearBinding(chartControl, ChartControl.DateTimeAlarmInputDataProperty);
                 BindingOperations.ClearBinding(chartControl, ChartControl.AlarmInputTextProperty);
