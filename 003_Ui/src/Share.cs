@@ -445,7 +445,7 @@ namespace Ui
                         str = "INPUT";
                     }
                     else if (Ui.SDK.SDKShell._InputNameList != null &&
-                             extIn < Ui.SDK.SDKShell._InputNameList.Capacity &&
+                             extIn < Ui.SDK.SDKShell._InputNameList.Count &&
                              Ui.SDK.SDKShell._InputNameList[(int)extIn] != string.Empty)
                     {
                         // A configured input name wins over the numbered default. Values outside
@@ -557,7 +557,7 @@ namespace Ui
                     // label empty.
                     uint ExtInputIndex = evtExt + 20;
                     if (Ui.SDK.SDKShell._InputNameList != null &&
-                        index < Ui.SDK.SDKShell._InputNameList.Capacity &&
+                        index < Ui.SDK.SDKShell._InputNameList.Count &&
                         Ui.SDK.SDKShell._InputNameList[index] != string.Empty)
                     {
                         str = Ui.SDK.SDKShell._InputNameList[index];

@@ -401,7 +401,7 @@ namespace Ui.Data
             int minutes = RESET_RANGE_MINS + RESET_RANGE_AHEAD_MINS;
             // This guard avoids subtracting past DateTime.MinValue, which would throw. When it
             // fails, the lower bound stays MinValue and no early entries are dropped.
-            if (_RangeTime.Subtract(DateTime.MinValue).TotalMinutes >= minutes)
+            if (_NowTime.Subtract(DateTime.MinValue).TotalMinutes >= minutes)
             {
                 eariliestDt = _NowTime.AddMinutes(-minutes);
             }

@@ -526,10 +526,7 @@ namespace Ui.Data
                     xmlTextWriter.WriteElementString("UIResourceSaveMode", configure.UIResourceSaveMode.ToString());
                     xmlTextWriter.WriteElementString("UIDetectTimeMS", configure.UIDetectTimeMS.ToString());
                     xmlTextWriter.WriteElementString("UIDetectCount", configure.UIDetectCount.ToString());
-                    // The element name UIDelayTimeMS differs from the property UIDelayTime. The
-                    // reader matches on property names, so this value is never loaded back from
-                    // the file.
-                    xmlTextWriter.WriteElementString("UIDelayTimeMS", configure.UIDelayTime.ToString());
+                    xmlTextWriter.WriteElementString("UIDelayTime", configure.UIDelayTime.ToString());
                     xmlTextWriter.WriteEndElement();
                     xmlTextWriter.WriteEndDocument();
                     xmlTextWriter.Flush();
