@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using DataLayer.Entities;
+using Ui;
+using Ui.Data;
+using Ui.SDK;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The text and time conversions of Share that touch no Brush.
+    /// </summary>
+    public class ShareTests
+    {
+        [Theory]
+        [InlineData(1970, 1, 1, 0)]
+        [InlineData(1970, 1, 2, 86400)]
+        [InlineData(2020, 3, 5, 1583366400)]
+        public void TimeStampsCountSecondsSince1970(int year, int month, int day, int stamp)
+        {
+            DateTime date = new DateTime(year, month, day);
+
+            Assert.Equal(stamp, Share.ConvertToTimeStamp(date));
+            Assert.Equal(date, Share.ConvertToDateTime(stamp));
+            Assert.Equal(date.AddMilliseconds(500), Share.ConvertToDateTime(stamp + 0.5));
+        }
+
+        [Theory]
+        [InlineData(null, "")]
+        [InlineData("", "")]
+        [InlineData("BUS12\0\0\0", "BUS12")]
+        [InlineData("A\0B", "A")]
+        [InlineData("\0ACME", "")]
+        public void RecorderStringsEndAtTheFirstNul(string text, string expected)
+        {
+            byte[] bytes = text == null ? null : Encoding.Default.GetBytes(text);
+
+            Assert.Equal(expected, Share.GetStringFromBytes(bytes));
+        }
+
+        [Fact]
+        public void CountedRecorderStringsKeepTheirNulsAndRejectShortBuffers()
+        {
+            Assert.Equal("R\0Y", Share.GetStringFromBytes(Encoding.Default.GetBytes("R\0YWLT"), 3));
+            Assert.Throws<ArgumentException>(() => Share.GetStringFromBytes(new byte[2], 3));
+        }
+
+        [Theory]
+        [InlineData(EvtKind.EVT_ALARM_IN, 2u, "INPUT 3")]
+        [InlineData(EvtKind.EVT_META_INPUT, 8u, "INPUT")]
+        [InlineData(EvtKind.EVT_VLOSS, 15u, "CH16 VLOSS")]
+        [InlineData(EvtKind.EVT_VLOSS, 16u, "VLOSS")]
+        [InlineData(EvtKind.EVT_META_MOTION, 0u, "CH1 META MOTION")]
+        [InlineData(EvtKind.EVT_BLIND, 3u, "CH4 BLIND")]
+        [InlineData(EvtKind.EVT_META_GSENSOR, 0u, "ACCEL")]
+        [InlineData(EvtKind.EVT_GPS, 0u, "EXIT")]
+        [InlineData(EvtKind.EVT_GPS, 1u, "ENTRY")]
+        [InlineData(EvtKind.EVT_SPEED_OVER_UNDER, 0u, " SPEED OVER")]
+        [InlineData(EvtKind.EVT_SPEED_OVER_UNDER, 1u, " SPEED UNDER")]
+        [InlineData(EvtKind.EVT_IGN, 1u, "IGN OFF")]
+        [InlineData(EvtKind.EVT_LPR, 0u, "")]
+        public void EventLabelsDependOnKindAndExtension(EvtKind kind, uint ext, string expected)
+        {
+            Assert.Equal(expected, Share.GetEventItemText((uint)kind, ext));
+            Assert.Equal("14:05:09 - " + expected, Share.GetEventItemText((uint)kind, ext, new DateTime(2024, 5, 6, 14, 5, 9)));
+        }
+
+        [Theory]
+        [InlineData(0u, "REAR LIGHT")]
+        [InlineData(1u, "INPUT 2")]
+        [InlineData(3u, "INPUT 4")]
+        public void InputLabelsUseTheRecordersInputNamesWhereGiven(uint ext, string expected)
+        {
+            List<string> previous = SDKShell._InputNameList;
+            SDKShell._InputNameList = new List<string> { "REAR LIGHT", string.Empty, "HORN" };
+            try
+            {
+                Assert.Equal(expected, Share.GetEventItemText((uint)EvtKind.EVT_ALARM_IN, ext));
+            }
+            finally
+            {
+                SDKShell._InputNameList = previous;
+            }
+        }
+
+        [Theory]
+        [InlineData(AlarmEventType.ALARM_IN, 3u, "RIGHT TURN")]
+        [InlineData(AlarmEventType.META_INPUT, 7u, "REAR DOOR")]
+        [InlineData(AlarmEventType.META_INPUT, 8u, "")]
+        [InlineData(AlarmEventType.META_SPEED, 0u, "SPEED")]
+        [InlineData(AlarmEventType.META_GPS, 0u, "GPS")]
+        [InlineData(AlarmEventType.META_IGN, 0u, "IGN ON")]
+        [InlineData(AlarmEventType.META_TEXTB, 0u, "TEXT B")]
+        [InlineData(AlarmEventType.SEGMENT, 0u, "")]
+        [InlineData((AlarmEventType)99, 0u, "")]
+        public void AlarmLabelsNameTheBusInputs(AlarmEventType type, uint ext, string expected)
+        {
+            Assert.Equal(expected, Share.GetAlarmEventItemText((uint)type, ext));
+        }
+
+        [Theory]
+        [InlineData(EvtKind.EVT_MOTION, 0u, "", " CH1")]
+        [InlineData(EvtKind.EVT_SPEED_OVER_UNDER, 2u, "", " UNDER")]
+        [InlineData(EvtKind.EVT_GPS, 0x80000000u, "", " EXIT")]
+        [InlineData(EvtKind.EVT_TXT0, 0u, "LATE\0\0", " LATE")]
+        [InlineData(EvtKind.EVT_LPR, 0u, "ABC123\rX", " ABC123")]
+        [InlineData(EvtKind.EVT_PANIC, 0u, "", "")]
+        public void SegmentLabelsAddTheEventDetailToTheStartTime(EvtKind kind, uint ext, string message, string detail)
+        {
+            DateTime start = new DateTime(2024, 5, 6, 14, 5, 9);
+            string text = Share.GetSegmentItemTextEx(start, start.AddMinutes(1), (uint)kind, ext, Encoding.Default.GetBytes(message));
+
+            Assert.EndsWith("14:05:09" + detail, text);
+        }
+
+        [Fact]
+        public void SegmentTimesRepeatTheDateOnlyAcrossMidnight()
+        {
+            DateTime start = new DateTime(2024, 5, 6, 23, 30, 0);
+
+            Assert.EndsWith("23:30 - 23:45", Share.GetSegmentItemText(start, start.AddMinutes(15)));
+            Assert.EndsWith("23:30 - " + start.AddHours(1).ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern) + " 00:30", Share.GetSegmentItemText(start, start.AddHours(1)));
+        }
+
+        [Theory]
+        [InlineData(ResolutionType.SYNC_RES_UNKNOW, "UNKNOWN")]
+        [InlineData(ResolutionType.SYNC_RES_4CIF_N, "D1")]
+        [InlineData(ResolutionType.SYNC_RES_4CIF_P, "D1")]
+        [InlineData(ResolutionType.SYNC_RES_QCIF_P, "QCIF")]
+        [InlineData(ResolutionType.SYNC_RES_HD720, "HD720")]
+        [InlineData(ResolutionType.SYNC_RES_MAX, "MAX")]
+        [InlineData((ResolutionType)0x99, "")]
+        public void ResolutionNamesJoinPalAndNtsc(ResolutionType resolution, string expected)
+        {
+            Assert.Equal(expected, Share.GetResolutionText((uint)resolution));
+        }
+
+        [Theory]
+        [InlineData(".mp4", ConvertType.MP4, ".mp4", MediaType.MEDIA_MP4)]
+        [InlineData(".xml", ConvertType.XML, ".xml", MediaType.MEDIA_XML)]
+        [InlineData(".avi", ConvertType.AVI, ".avi", MediaType.MEDIA_AVI)]
+        [InlineData(".MP4", ConvertType.AVI, ".avi", MediaType.MEDIA_AVI)]
+        public void ExportExtensionsPickTheConversion(string extension, ConvertType convertType, string written, MediaType media)
+        {
+            Assert.Equal(convertType, Share.GetConvertType(extension));
+            Assert.Equal(written, Share.GetConvertExtension(convertType));
+            Assert.Equal(media, Share.GetMediaType(convertType));
+        }
+
+        [Theory]
+        [InlineData(GraphType.Accel, (int)AccelType.Y, "Y")]
+        [InlineData(GraphType.Temperature, (int)TemperatureType.HDD, "HDD")]
+        [InlineData(GraphType.Temperature, (int)TemperatureType.System, "SYSTEM")]
+        [InlineData(GraphType.Speed, 0, "Speed")]
+        [InlineData(GraphType.Inputs, (int)InputsType.RW, "RW")]
+        public void ChartLegendsNameTheSeries(GraphType graphType, int extType, string expected)
+        {
+            Assert.Equal(expected, Share.GetChartLegendText((int)graphType, extType));
+        }
+
+        [Fact]
+        public void ChartTitlesNameTheGraph()
+        {
+            Assert.Equal("ACCELEROMETER(Gs)", Share.GetChartTitle(GraphType.Accel));
+            Assert.Equal("SYSTEM VOLTAGE(V)", Share.GetChartTitle(GraphType.SysVolt));
+        }
+
+        [Fact]
+        public void VehicleFilesAreChosenByTheDayOfMonthOfStartOrEnd()
+        {
+            var files = new SortedDictionary<DateTime, Dictionary<string, MultiFileChild>>
+            {
+                { new DateTime(2024, 5, 6), new Dictionary<string, MultiFileChild> { { "a.bwv", new MultiFileChild() } } },
+                { new DateTime(2024, 5, 7), new Dictionary<string, MultiFileChild> { { "b.bwv", new MultiFileChild() }, { "c.bwv", new MultiFileChild() } } },
+                { new DateTime(2024, 4, 7), new Dictionary<string, MultiFileChild> { { "d.bwv", new MultiFileChild() } } },
+                { new DateTime(2024, 5, 8), new Dictionary<string, MultiFileChild> { { "e.bwv", new MultiFileChild() } } },
+            };
+            Device vehicle = new Device(new MultiFile { Name = "BUS12", DicMultiFileChildList = files });
+
+            Assert.Equal(new[] { "d.bwv", "b.bwv", "c.bwv" }, Share.GetMultiFileDeviceValidFileList(vehicle, new DateTime(2024, 5, 7, 8, 0, 0), new DateTime(2024, 5, 7, 9, 0, 0)));
+            Assert.Empty(Share.GetMultiFileDeviceValidFileList(Share.CreateLocalFileDevice("/video/a.bwv"), DateTime.Today, DateTime.Today));
+            Assert.Empty(Share.GetMultiFileDeviceValidFileList(null, DateTime.Today, DateTime.Today));
+        }
+
+        [Fact]
+        public void LocalFileDevicesAreNamedAfterTheFile()
+        {
+            Device device = Share.CreateLocalFileDevice("/video/clip_0506.bwv");
+
+            Assert.Equal(DeviceType.DEVICE_FILE, device.Type);
+            Assert.Equal("clip_0506", device.LocalFile.FileName);
+            Assert.Equal("/video/clip_0506.bwv", device.LocalFile.Path);
+            Assert.Null(Share.CreateLocalFileDevice("bad\0name.bwv"));
+        }
+    }
+}
