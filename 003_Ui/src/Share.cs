@@ -540,8 +540,8 @@ namespace Ui
         }
 
         /// <summary>
-        /// Label for an alarm list entry. Enum.Parse throws on a number that is not a defined
-        /// AlarmEventType name or value, so callers must pass a valid value.
+        /// Label for an alarm list entry. Enum.Parse takes any number, so a value with no
+        /// AlarmEventType name gives an empty label.
         /// </summary>
         internal static string GetAlarmEventItemText(uint evtType, uint evtExt)
         {

@@ -4,12 +4,9 @@ namespace Ui.Systems
     /// Raise before changing context of objects.
     /// </summary>
     public delegate void IndexChangedEventHandler(object sender, IndexChangedEventArgs e);
-}
 
-namespace Ui.Systems
-{
     /// <summary>
-    /// Data of the IndexChangedEventHandler event.
+    /// Event data for IndexChangedEventHandler.
     /// </summary>
     public class IndexChangedEventArgs : System.EventArgs
     {
