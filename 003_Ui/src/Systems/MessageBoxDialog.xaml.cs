@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media;
-using Share = Ui.Systems.DynamicUtility.DynamicUtilitySystem;
+using Share = Ui.Share;
 using Size = System.Windows.Size;
 using UIToolkit = UiToolkit.Windows;
 
