@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Data;
 
-using UiToolkit.Commons;
 using UiToolkit.Controls;
 
 namespace Ui.SDK
