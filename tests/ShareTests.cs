@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using DataLayer.Entities;
 using Ui;
@@ -14,6 +16,24 @@ namespace Tests
     /// </summary>
     public class ShareTests
     {
+        /// <summary>
+        /// Calls one of Share's internal text helpers. Ui can't name the tests as its friends:
+        /// Mono can't read Ui's assembly attributes that need PresentationFramework.
+        /// </summary>
+        private static string Text(string name, params object[] args)
+        {
+            Type[] types = Array.ConvertAll(args, a => a == null ? typeof(byte[]) : a.GetType());
+            try
+            {
+                return (string)typeof(Share).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic, null, types, null).Invoke(null, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
         [Theory]
         [InlineData(1970, 1, 1, 0)]
         [InlineData(1970, 1, 2, 86400)]
@@ -37,14 +57,14 @@ namespace Tests
         {
             byte[] bytes = text == null ? null : Encoding.Default.GetBytes(text);
 
-            Assert.Equal(expected, Share.GetStringFromBytes(bytes));
+            Assert.Equal(expected, Text("GetStringFromBytes", bytes));
         }
 
         [Fact]
         public void CountedRecorderStringsKeepTheirNulsAndRejectShortBuffers()
         {
-            Assert.Equal("R\0Y", Share.GetStringFromBytes(Encoding.Default.GetBytes("R\0YWLT"), 3));
-            Assert.Throws<ArgumentException>(() => Share.GetStringFromBytes(new byte[2], 3));
+            Assert.Equal("R\0Y", Text("GetStringFromBytes", Encoding.Default.GetBytes("R\0YWLT"), 3u));
+            Assert.Throws<ArgumentException>(() => Text("GetStringFromBytes", new byte[2], 3u));
         }
 
         [Theory]
@@ -63,8 +83,8 @@ namespace Tests
         [InlineData(EvtKind.EVT_LPR, 0u, "")]
         public void EventLabelsDependOnKindAndExtension(EvtKind kind, uint ext, string expected)
         {
-            Assert.Equal(expected, Share.GetEventItemText((uint)kind, ext));
-            Assert.Equal("14:05:09 - " + expected, Share.GetEventItemText((uint)kind, ext, new DateTime(2024, 5, 6, 14, 5, 9)));
+            Assert.Equal(expected, Text("GetEventItemText", (uint)kind, ext));
+            Assert.Equal("14:05:09 - " + expected, Text("GetEventItemText", (uint)kind, ext, new DateTime(2024, 5, 6, 14, 5, 9)));
         }
 
         [Theory]
@@ -77,7 +97,7 @@ namespace Tests
             SDKShell._InputNameList = new List<string> { "REAR LIGHT", string.Empty, "HORN" };
             try
             {
-                Assert.Equal(expected, Share.GetEventItemText((uint)EvtKind.EVT_ALARM_IN, ext));
+                Assert.Equal(expected, Text("GetEventItemText", (uint)EvtKind.EVT_ALARM_IN, ext));
             }
             finally
             {
@@ -97,7 +117,7 @@ namespace Tests
         [InlineData((AlarmEventType)99, 0u, "")]
         public void AlarmLabelsNameTheBusInputs(AlarmEventType type, uint ext, string expected)
         {
-            Assert.Equal(expected, Share.GetAlarmEventItemText((uint)type, ext));
+            Assert.Equal(expected, Text("GetAlarmEventItemText", (uint)type, ext));
         }
 
         [Theory]
@@ -110,7 +130,7 @@ namespace Tests
         public void SegmentLabelsAddTheEventDetailToTheStartTime(EvtKind kind, uint ext, string message, string detail)
         {
             DateTime start = new DateTime(2024, 5, 6, 14, 5, 9);
-            string text = Share.GetSegmentItemTextEx(start, start.AddMinutes(1), (uint)kind, ext, Encoding.Default.GetBytes(message));
+            string text = Text("GetSegmentItemTextEx", start, start.AddMinutes(1), (uint)kind, ext, Encoding.Default.GetBytes(message));
 
             Assert.EndsWith("14:05:09" + detail, text);
         }
@@ -120,8 +140,8 @@ namespace Tests
         {
             DateTime start = new DateTime(2024, 5, 6, 23, 30, 0);
 
-            Assert.EndsWith("23:30 - 23:45", Share.GetSegmentItemText(start, start.AddMinutes(15)));
-            Assert.EndsWith("23:30 - " + start.AddHours(1).ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern) + " 00:30", Share.GetSegmentItemText(start, start.AddHours(1)));
+            Assert.EndsWith("23:30 - 23:45", Text("GetSegmentItemText", start, start.AddMinutes(15)));
+            Assert.EndsWith("23:30 - " + start.AddHours(1).ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern) + " 00:30", Text("GetSegmentItemText", start, start.AddHours(1)));
         }
 
         [Theory]

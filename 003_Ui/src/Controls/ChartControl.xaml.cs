@@ -183,7 +183,7 @@ namespace Ui.Controls
             primitive.brush = Share.GetChartLineBrush((int)this.GraphType, extType);
             primitive.LineThickness = 1.5;
             // 計數主圖表適合X軸長度.
-            if (this.GraphType == Data.GraphType.Main)
+            if (this.GraphType == Data.GraphType.Inputs)
             {
                 double distance = this.xyLineChart.GetHorizontalLineMaxDistance();
                 if (distance >= 15)
@@ -635,7 +635,7 @@ namespace Ui.Controls
             // Values are plotted as (value - AxisYBaseValue) * AxisYBaseTimes. For SysVolt, 12 V
             // becomes (12 - 8) * 100 = 400 on an axis of 0..2200.
             this.xyLineChart.AxisYBaseTimes = 100;
-            if (this.GraphType == Data.GraphType.Main)
+            if (this.GraphType == Data.GraphType.Inputs)
             {
                 this.xyLineChart.IsAxisYDrawExtMiddleGridLine = false;
                 this.xyLineChart.IsAxisYCenterGridLineBold = false;
