@@ -6,6 +6,7 @@ using Ui.Data;
 using Ui.Properties;
 using Ui.ServiceReferenceSentryServer;
 using Ui.Systems;
+using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 
 namespace Ui.Windows
 {
@@ -67,8 +68,7 @@ namespace Ui.Windows
         {
             this.txtDefaultFolder.IsEnabled = true;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
-            dialog.BrowseFiles = false;
-            if (dialog.ShowDialog() != true)
+            if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 return;
             string sDefaultFolder = dialog.SelectedPath;
             if (!string.IsNullOrEmpty(sDefaultFolder))

@@ -9,6 +9,7 @@ using Ui.Data;
 using Ui.Systems;
 using UiToolkit.Controls;
 using UiToolkit.Windows;
+using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 
 namespace Ui.Windows
 {
@@ -193,7 +194,7 @@ namespace Ui.Windows
         {
             txtFolder.IsEnabled = true;
             FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
-            bool? result = folderBrowserDialog.ShowDialog();
+            bool? result = folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK;
             if (result == true)
             {
                 string pathName = folderBrowserDialog.SelectedPath;
