@@ -791,7 +791,7 @@ namespace Ui
 
             // Removal from both lists and the source registries is serialized on
             // _LockRemoveDevice.
-            lock (this._LockRemoveDevice)
+            lock (_LockRemoveDevice)
             {
                 ListBox listBox = this.LbPlaySource;
                 if (viewType == ViewType.LIVE_VIEW)
@@ -851,7 +851,7 @@ namespace Ui
                         this.ClearDeviceSourceListShownType(viewType);
 
                         // 假如裝置為Remote DVR且IP Tool (on)，則刪除相關的項目。
-                        this._CurrentPlayingDevice = null;
+                        _CurrentPlayingDevice = null;
                         // IP listening stops when no Remote DVR is left in either list. Otherwise
                         // only this DVR's address is dropped.
                         if (lbItemDevice.Type == DeviceType.DEVICE_DVR)
@@ -862,7 +862,7 @@ namespace Ui
                             }
                             else
                             {
-                                this._IPTOOL.RemoveListenDevice(lbItemDevice.Dvr.IP);
+                                _IPTOOL.RemoveListenDevice(lbItemDevice.Dvr.IP);
                             }
                         }
                     }
@@ -1029,7 +1029,7 @@ namespace Ui
             if (currentDevice.Type == DeviceType.DEVICE_DVR)
             {
                 this.EnableIPToolListen();
-                this._IPTOOL.AddListenDevice(currentDevice.Dvr.IP);
+                _IPTOOL.AddListenDevice(currentDevice.Dvr.IP);
             }
             else if (this.IsNoAnyDvrDevice())
             {

@@ -19,23 +19,16 @@ using System.Windows.Media.Effects;
 using Microsoft.Win32;
 using Microsoft.Windows.Controls.Primitives;
 
-using Ui.Common;
 using UiToolkit.Controls;
-using CommonLibrary.Utility;
 
 using Ui.Data;
 using Ui.SDK;
-using Ui.Settings;
 using Ui.Systems;
 using UiToolkit.Windows;
-using Ui.SDK.Backup;
 
-using AutomaticUpdater;
-using Ui.Common.DataListener;
 using UiToolkit;
 using System.Windows.Markup;
 using System.Runtime.CompilerServices;
-using DataLayer.Utilitys;
 using DataLayer.Entities;
 
 namespace Ui
@@ -118,7 +111,7 @@ namespace Ui
 
             PlaybackSearchEventStarted(isActiveSearch);
             AsyncSearchDeviceEvent search = new AsyncSearchDeviceEvent(SearchDeviceEvent);
-            search.BeginInvoke(device, null, (uint)(CHFLAG.CH_FLAG_USED | CHFLAG.CH_FLAG_CH), inTime, outTime, true, treeStartTime, treeEndTime, new AsyncCallback(PlaybackSearchEventFinished), isActiveSearch);
+            search.BeginInvoke(device, null, SDKShell.SEARCH_SEGMENT, inTime, outTime, true, treeStartTime, treeEndTime, new AsyncCallback(PlaybackSearchEventFinished), isActiveSearch);
             // For a range spanning several days, the earlier days are loaded by a second search.
             // That search waits for the first one to finish.
             if (isDiffDay)
@@ -127,7 +120,7 @@ namespace Ui
                 inTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(inDateTime).Tag).nStartTime;
                 outTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(outDateTime).Tag).nEndTime;
                 AsnycAddEventListOfPreviousDays addList = new AsnycAddEventListOfPreviousDays(AddEventListOfPreviousDays);
-                addList.BeginInvoke(device, (uint)(CHFLAG.CH_FLAG_USED | CHFLAG.CH_FLAG_CH), inTime, outTime, null, null);
+                addList.BeginInvoke(device, SDKShell.SEARCH_SEGMENT, inTime, outTime, null, null);
             }
         }
 
@@ -229,7 +222,7 @@ namespace Ui
             else
             {
                 configure = null;
-                eventMask = (uint)(CHFLAG.CH_FLAG_USED | CHFLAG.CH_FLAG_CH);
+                eventMask = SDKShell.SEARCH_SEGMENT;
             }
             PlaybackSearchEventStarted(isLatched);
             AsyncSearchDeviceEvent search = new AsyncSearchDeviceEvent(SearchDeviceEvent);
@@ -371,7 +364,7 @@ namespace Ui
             if (dayButton.Tag is DISKMAP_T_P2)
             {
                 AsyncSearchDeviceEvent search = new AsyncSearchDeviceEvent(SearchDeviceEvent);
-                search.BeginInvoke(device, null, (uint)(CHFLAG.CH_FLAG_USED | CHFLAG.CH_FLAG_CH), diskmapT.nStartTime, diskmapT.nEndTime, true, 0, 0, new AsyncCallback(PlaybackFinishedByDoubleClickDayButton), device);
+                search.BeginInvoke(device, null, SDKShell.SEARCH_SEGMENT, diskmapT.nStartTime, diskmapT.nEndTime, true, 0, 0, new AsyncCallback(PlaybackFinishedByDoubleClickDayButton), device);
             }
         }
 
@@ -403,7 +396,7 @@ namespace Ui
                 {
                     DISKMAP_T_P2 oDiskmap = (DISKMAP_T_P2)dayButton.Tag;
                     AsyncSearchDeviceEvent search = new AsyncSearchDeviceEvent(SearchDeviceEvent);
-                    search.BeginInvoke(deviceSource, null, (uint)(CHFLAG.CH_FLAG_USED | CHFLAG.CH_FLAG_CH), oDiskmap.nStartTime, oDiskmap.nEndTime, true, 0, 0, new AsyncCallback(PlaybackFinishedByDoubleClickDayButton), deviceSource);
+                    search.BeginInvoke(deviceSource, null, SDKShell.SEARCH_SEGMENT, oDiskmap.nStartTime, oDiskmap.nEndTime, true, 0, 0, new AsyncCallback(PlaybackFinishedByDoubleClickDayButton), deviceSource);
                 }
             }));
         }
@@ -486,7 +479,7 @@ namespace Ui
                     List<EVENT_T_P2> eventList = SDKShell.OpenDeviceSearchEvent(localDevice, inTime, treeEndTime, 536870912u, 1, 0);
                     foreach (EVENT_T_P2 evt in eventList)
                     {
-                        if (evt.uiEventType != (uint)EVENT_TYPE.EVENT_TYPE_SD_NORMAL)
+                        if (evt.uiEventType != (uint)EventType.SEGMENT)
                         {
                             continue;
                         }

@@ -19,14 +19,9 @@ using System.Windows.Markup;
 using Ui.Systems;
 using Ui.Windows;
 using DataLayer.Business;
-using FmsApi;
-using Ui.Windows.FmsSearchWindow;
-using Ui.Windows.PlayListWindow;
-using AutomaticUpdaterWPF;
 using Ui.Properties;
 using System.Windows.Forms.Integration;
 using DataLayer.Data;
-using DataLayer.EntityFramework;
 
 namespace Ui
 {
@@ -878,7 +873,7 @@ namespace Ui
             {
                 ResetPlayerSliderChangeRangeEnabledMethod(true, false);
             }
-            else if (PlayerSpeedIndicator.Direction == SpeedDirection.Backward)
+            else if (PlayerSpeedIndicator.Direction == SpeedDirection.Reverse)
             {
                 ResetPlayerSliderChangeRangeEnabledMethod(false, true);
             }

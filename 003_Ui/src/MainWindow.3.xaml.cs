@@ -9,15 +9,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Ui.Data;
-using Ui.GlobalData;
 using Ui.SDK;
 using Ui.Systems;
-using Ui.Systems.LiveUpdate;
-using Ui.Systems.Message;
-using Ui.Systems.MetadataLogger;
-using Ui.View.SafetyToolsControl;
 using UiToolkit.Windows;
-using AutomaticUI = Ui.Systems.LiveUpdate.AutomaticUI;
 using Brushes = System.Windows.Media.Brushes;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
@@ -30,7 +24,6 @@ using MessageBox = System.Windows.MessageBox;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using System.Windows.Forms;
 using System.ServiceModel; 
-using Ui.Log;
 
 namespace Ui
 {
@@ -422,24 +415,24 @@ namespace Ui
                     // in neither group is dropped here.
                     foreach (EVENT_T_P2 wsearchEvent in searchAllEventList)
                     {
-                        if ((wsearchEvent.uiEventType == (uint)AlarmEventType.ALERT) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_MOTION) ||
+                        if ((wsearchEvent.uiEventType == (uint)AlarmEventType.ALARM_IN) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.VLOSS) ||
                             (wsearchEvent.uiEventType == 2) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_RECORDING) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_EVENT) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.BLIND) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.HIGH_SPEED) ||
                             (wsearchEvent.uiEventType == 4) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.POS) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.G_SENSOR) ||
                             (wsearchEvent.uiEventType == (uint)AlarmEventType.PANIC))
                         {
                             normalEventList.Add(wsearchEvent);
                         }
-                        else if ((wsearchEvent.uiEventType == (uint)AlarmEventType.DIO_ALARM_IN) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.DIO_ALARM_OUT) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.SOFT_TRIGGER) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.VIDEO_LOST) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.MOTION_DETECT) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.SHELTER_DETECT) ||
-                            (wsearchEvent.uiEventType == (uint)AlarmEventType.SHOCK) ||
+                        else if ((wsearchEvent.uiEventType == (uint)AlarmEventType.META_GPS) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_G_SENSOR) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_SPEED) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_TEXTA) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_TEXTB) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_INPUT) ||
+                            (wsearchEvent.uiEventType == (uint)AlarmEventType.META_IGN) ||
                             (wsearchEvent.uiEventType == 16) ||
                             (wsearchEvent.uiEventType == 15))
                         {
@@ -521,24 +514,24 @@ namespace Ui
 
                 foreach (EVENT_T_P2 wsearchEvent in searchAllEventList)
                 {
-                    if ((wsearchEvent.uiEventType == (uint)AlarmEventType.ALERT) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_MOTION) ||
+                    if ((wsearchEvent.uiEventType == (uint)AlarmEventType.ALARM_IN) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.VLOSS) ||
                         (wsearchEvent.uiEventType == 2) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_RECORDING) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.CAMERA_EVENT) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.BLIND) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.HIGH_SPEED) ||
                         (wsearchEvent.uiEventType == 4) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.POS) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.G_SENSOR) ||
                         (wsearchEvent.uiEventType == (uint)AlarmEventType.PANIC))
                     {
                         normalEventList.Add(wsearchEvent);
                     }
-                    else if ((wsearchEvent.uiEventType == (uint)AlarmEventType.DIO_ALARM_IN) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.DIO_ALARM_OUT) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.SOFT_TRIGGER) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.VIDEO_LOST) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.MOTION_DETECT) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.SHELTER_DETECT) ||
-                        (wsearchEvent.uiEventType == (uint)AlarmEventType.SHOCK) ||
+                    else if ((wsearchEvent.uiEventType == (uint)AlarmEventType.META_GPS) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_G_SENSOR) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_SPEED) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_TEXTA) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_TEXTB) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_INPUT) ||
+                        (wsearchEvent.uiEventType == (uint)AlarmEventType.META_IGN) ||
                         (wsearchEvent.uiEventType == 16) ||
                         (wsearchEvent.uiEventType == 15))
                     {

@@ -15,14 +15,9 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using Microsoft.Windows.Controls;
 using UiToolkit.Controls;
-using UiToolkit.Foundation;
 using UiToolkit.Windows;
-using Themes.CalendarStyles;
 using Ui.Controls;
 using Ui.Data;
-using Ui.Diskmap;
-using Ui.Monitor;
-using Ui.Resources;
 using Ui.SDK;
 using Ui.Systems;
 using Ui.Windows;
@@ -619,9 +614,9 @@ namespace Ui
 			// The scale cycles 1M → 5M → 15M → 1M. Any other mode is left unchanged.
 			switch (PlayerSlider.Mode)
 			{
-				case UiToolkit.Controls.TimeScale.SCALE_1M: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.SCALE_5M; break;
-				case UiToolkit.Controls.TimeScale.SCALE_5M: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.SCALE_15M; break;
-				case UiToolkit.Controls.TimeScale.SCALE_15M: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.SCALE_1M; break;
+				case UiToolkit.Controls.TimeScale.Minute: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.Hour; break;
+				case UiToolkit.Controls.TimeScale.Hour: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.Day; break;
+				case UiToolkit.Controls.TimeScale.Day: PlayerSlider.Mode = UiToolkit.Controls.TimeScale.Minute; break;
 			}
 		}
 
@@ -732,7 +727,7 @@ namespace Ui
 			SpecialPlayerButtons(false, false, false);
 			if (btnReversePlay.Type == PlayerButtonType.BUTTON_REVERSE_PLAY)
 			{
-				PlayerSpeedIndicator.Direction = SpeedDirection.SPEED_DIRECTION_REVERSE;
+				PlayerSpeedIndicator.Direction = SpeedDirection.Reverse;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Speed.SPEED_1X);
 
 				btnDecreSpeed.Type = PlayerButtonType.BUTTON_BACKWARD;
@@ -758,7 +753,7 @@ namespace Ui
 			}
 			else if (btnReversePlay.Type == PlayerButtonType.BUTTON_PAUSE)
 			{
-				PlayerSpeedIndicator.Direction = SpeedDirection.SPEED_DIRECTION_NONE;
+				PlayerSpeedIndicator.Direction = SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = "PAU";
 
 				btnDecreSpeed.Type = PlayerButtonType.BUTTON_PREVIOUS_FRAME;
@@ -810,7 +805,7 @@ namespace Ui
 					this._IsPausePlay = false;
 				}
 
-				PlayerSpeedIndicator.Direction = SpeedDirection.SPEED_DIRECTION_FORWARD;
+				PlayerSpeedIndicator.Direction = SpeedDirection.Forward;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Speed.SPEED_1X);
 
 				btnDecreSpeed.Type = PlayerButtonType.BUTTON_BACKWARD;
@@ -859,7 +854,7 @@ namespace Ui
 					btnForwardPlay.Tag = PlayerButtonType.BUTTON_PAUSE;
 				}
 
-				PlayerSpeedIndicator.Direction = SpeedDirection.SPEED_DIRECTION_NONE;
+				PlayerSpeedIndicator.Direction = SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = "PAU";
 
 				btnDecreSpeed.Type = PlayerButtonType.BUTTON_PREVIOUS_FRAME;

@@ -14,19 +14,12 @@ using System.Windows.Interop;
 using System.Windows.Resources;
 using System.Windows.Shell;
 using System.Windows.Threading;
-using VELLATO.VMS.Component.Common.Share;
 using UiToolkit.Controls;
 using UiToolkit.Windows;
-using UiToolkit.Extensions;
 using Ui.Properties;
 using Ui.SDK;
 using Ui.Data;
-using Ui.Log;
-using Ui.Exe;
-using VMSClient_China.VC_P2;
 using Microsoft.Windows.Controls;
-using VMSClient_China.Framework.Data;
-using VMSClient_China.Framework.Desktop.SDK;
 
 
 #endregion
@@ -784,7 +777,7 @@ namespace Ui
                 // paused state.
                 var device = GetDeviceBySelectedListBoxItemMethod(ViewType.PLAY_VIEW);
                 uint fragId = GetFragId(PlayerSlider.NowTime);
-                SDKShell.PlayTimeControl(device, ViewType.PLAY_VIEW, PlayTimeMode.NORMAL_SEEK, PlayerSlider.NowTime.Value.ConvertToTimeStamp(), fragId, _IsAudioMute);
+                SDKShell.PlayTimeControl(device, ViewType.PLAY_VIEW, PlayTimeMode.NORMAL_SEEK, Share.ConvertToTimeStamp(PlayerSlider.NowTime.Value), fragId, _IsAudioMute);
                 SDKShell.ViewInfoControl(device, ViewType.PLAY_VIEW, ViewInfoType.SEEK_FRAME, Speed.SPEED_0X);
                 btnForwardPlay.Type = PlayerButtonType.Pause;
                 btnForwardPlay_Click(btnForwardPlay, new RoutedEventArgs());             // Possbile to change the icon type.
@@ -824,7 +817,7 @@ namespace Ui
                 var nowTime = SearchSegmentPlayTimeMethod(PlayerSlider.MouseMoveTime);
                 
                 if (nowTime != null)
-                    System.Diagnostics.Debug.Write(string.Format("***- PlayerSlider_NowTimeChangedByMouseClick ({0}) -***", nowTime.Value.ConvertToTimeFormat()));
+                    System.Diagnostics.Debug.Write(string.Format("***- PlayerSlider_NowTimeChangedByMouseClick ({0}) -***", nowTime.Value.ToString(Share.DT_FMT_TIME)));
                 else
                     System.Diagnostics.Debug.Write("***- PlayerSlider_NowTimeChangedByMouseClick (nil) -***");
                 

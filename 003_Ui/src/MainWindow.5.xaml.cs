@@ -402,7 +402,7 @@ namespace Ui
         private void PlaybackWhenVideoTimeChanged(bool handle)
         {
             //get binding source
-            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, PlayerSlider.NowTimeProperty);
+            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, UiToolkit.Controls.PlayerSlider.NowTimeProperty);
             // This throws if PlayerSlider.NowTime has no binding, so callers must make sure the
             // binding exists first.
             SDKShell.CallbackClass sdkClass = bindingSource.Source as SDKShell.CallbackClass;
@@ -691,7 +691,7 @@ namespace Ui
 
         private void FixNowTimeNullBindingIssue(DateTime? dateTime)
         {
-            Binding nowBinging = BindingOperations.GetBinding(PlayerSlider, PlayerSlider.NowTimeProperty);
+            Binding nowBinging = BindingOperations.GetBinding(PlayerSlider, UiToolkit.Controls.PlayerSlider.NowTimeProperty);
             // The binding can be cleared elsewhere. When it is rebuilt, the time is restored and
             // the SDK handlers are attached again, because they hang off the binding source.
             if (nowBinging == null)
@@ -710,7 +710,7 @@ namespace Ui
         private void PlaybackUpdateMultiFile(bool handle)
         {
             //get binding source
-            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, PlayerSlider.NowTimeProperty);
+            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, UiToolkit.Controls.PlayerSlider.NowTimeProperty);
             SDKShell.CallbackClass sdkClass = bindingSource.Source as SDKShell.CallbackClass;
 
             if (sdkClass != null)
@@ -781,7 +781,7 @@ namespace Ui
         private void PlaybackDecoded(bool handle)
         {
             //get binding source
-            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, PlayerSlider.NowTimeProperty);
+            Binding bindingSource = BindingOperations.GetBinding(PlayerSlider, UiToolkit.Controls.PlayerSlider.NowTimeProperty);
             SDKShell.CallbackClass sdkClass = bindingSource.Source as SDKShell.CallbackClass;
 
             if (sdkClass != null)

@@ -30,7 +30,7 @@ namespace Ui
         private void DecodedStatusChanged(object sender, StatusEventArgs e)
         {
             // Decoding warnings are ignored in origin save mode and at normal slow-play speed.
-            if (_RS_ResourceSaveMode == ResourceSaveType.RESOURCE_SAVE_OFF || _RS_SlowPlayMode == (int)Speed.Normal)
+            if (_RS_ResourceSaveMode == ResourceSaveType.RESOURCE_SAVE_OFF || _RS_SlowPlayMode == (int)Speed.SPEED_1X)
                 return;
 
             // This may be raised on an SDK thread, so the indicator update is marshalled to its
@@ -53,7 +53,7 @@ namespace Ui
                 // unless that speed is normal.
                 ResetAudioStatusMethod(true);
 
-                if (slowSpeed != Speed.Normal)
+                if (slowSpeed != Speed.SPEED_1X)
                     btnSlowPlay_Click(slowSpeed, new System.Windows.RoutedEventArgs());
             }
         }

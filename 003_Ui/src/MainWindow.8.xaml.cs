@@ -47,14 +47,14 @@ namespace Ui
                 // Fast reverse starts at 2X when the direction changes. Only a repeated press of
                 // this same button (IsSpecial) steps the speed up from the indicator text.
                 Speed sp = Speed.SPEED_2X;
-                if (PlayerSpeedIndicator.Direction == SpeedDirection.BACKWARD)
+                if (PlayerSpeedIndicator.Direction == SpeedDirection.Reverse)
                 {
                     if (btnDecreSpeed.IsSpecial)
                         sp = GetNextSpeedByPreviousText(PlayerSpeedIndicator.SpeedText);
                 }
                 else
                 {
-                    PlayerSpeedIndicator.Direction = SpeedDirection.BACKWARD;
+                    PlayerSpeedIndicator.Direction = SpeedDirection.Reverse;
                 }
                 PlayerSpeedIndicator.SpeedText = GetSpeedText(sp);
 
@@ -95,7 +95,7 @@ namespace Ui
                 btnForwardPlay.ToolTip = "FORWARD PLAY";
 
                 Speed sp = Speed.SPEED_2X;
-                if (PlayerSpeedIndicator.Direction == SpeedDirection.FORWARD)
+                if (PlayerSpeedIndicator.Direction == SpeedDirection.Forward)
                 {
                     if (btnIncreSpeed.IsSpecial)
                         sp = GetNextSpeedByPreviousText(PlayerSpeedIndicator.SpeedText);
@@ -103,7 +103,7 @@ namespace Ui
                 else
                 {
                     isFirstPlayback = true;
-                    PlayerSpeedIndicator.Direction = SpeedDirection.FORWARD;
+                    PlayerSpeedIndicator.Direction = SpeedDirection.Forward;
                 }
                 PlayerSpeedIndicator.SpeedText = GetSpeedText(sp);
 
@@ -157,10 +157,10 @@ namespace Ui
 
             // STOP is treated as forward: the indicator turns to FORWARD and the buttons are set
             // to the forward-playing layout before the play call.
-            if (PlayerSpeedIndicator.Direction == SpeedDirection.FORWARD
-                || PlayerSpeedIndicator.Direction == SpeedDirection.STOP)
+            if (PlayerSpeedIndicator.Direction == SpeedDirection.Forward
+                || PlayerSpeedIndicator.Direction == SpeedDirection.None)
             {
-                PlayerSpeedIndicator.Direction = SpeedDirection.FORWARD;
+                PlayerSpeedIndicator.Direction = SpeedDirection.Forward;
                 btnDecreSpeed.Type = PlayerButtonType.FastReverse;
                 btnReversePlay.Type = PlayerButtonType.Play;
                 btnForwardPlay.Type = PlayerButtonType.Pause;

@@ -27,11 +27,7 @@ using UiToolkit.Windows;
 using Ui.Systems;
 using UiToolkit.Controls;
 using Ui.SDK;
-using AutomaticUpdaterCMS;
 using Ui.Data;
-using Ui.Converters;
-using Ui.Classes;
-using UiToolkit.Converters;
 using System.Runtime.Remoting;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -440,12 +436,6 @@ namespace Ui
             }
         }
 
-        public Int32 CpuOverloadValue
-        {
-            get { return (Int32)GetValue(CpuOverloadValueProperty); }
-            set { SetValue(CpuOverloadValueProperty, value); }
-        }
-
         /// <summary>
         /// Auto-detection polling starts only when UI saving is switched on while the mode is
         /// auto-detect. The timer's Tag holds a countdown that starts at _RS_UIDetectCount.
@@ -464,12 +454,6 @@ namespace Ui
                 timer.Tag = window._RS_UIDetectCount;
                 timer.Start();
             }
-        }
-
-        public Int32 UIResourceSaveMode
-        {
-            get { return (Int32)GetValue(UIResourceSaveModeProperty); }
-            set { SetValue(UIResourceSaveModeProperty, value); }
         }
 
         /// <summary>
@@ -515,7 +499,7 @@ namespace Ui
                     // After slowing down, the countdown restarts from _RS_DetectCount.
                     timer.Tag = _RS_DetectCount;
                     // With no device playing, detection keeps running but no speed change is made.
-                    if (this._CurrentPlayingDevice == null) return;
+                    if (_CurrentPlayingDevice == null) return;
                     //  調整SpeedIndex
                     Speed speed = GetNextSpeedByPreviousText(this.PlayerSpeedIndicator.SpeedText);
                                 
@@ -603,7 +587,7 @@ namespace Ui
             resourceSave.check_time = this._RS_DetectTime;
             resourceSave.check_count = this._RS_DetectCount;
 
-            SDKShell.SetResourceSaveMode(this._CurrentPlayingDevice, resourceSave);
+            SDKShell.SetResourceSaveMode(_CurrentPlayingDevice, resourceSave);
         }
 
 
@@ -655,7 +639,7 @@ namespace Ui
                 // Closing is cancelled only when archiving is running and the user answers No.
                 if (this._DownloadManagerWindow != null &&
                     this._DownloadManagerWindow.IsArchiving &&
-                    MessageBoxEx.Show(this, "Archiving files. Are you sure you want to exit?", BoxTag.Warning.ToString(),
+                    MessageBoxEx.Show(this, "Archiving files. Are you sure you want to exit?", MessageBoxImage.Warning.ToString(),
                     MessageBoxButtonEx.YesNo, MessageBoxImage.Warning, MessageBoxResultEx.No) == MessageBoxResultEx.No)
                 {
                     e.Cancel = true;

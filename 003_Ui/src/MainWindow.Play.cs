@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Drawing;
 using Ui.SDK;
-using Ui.ViewModels;
 using Microsoft.Windows.Controls;
 using UiToolkit.Controls;
 using Ui.Windows;
@@ -393,7 +392,7 @@ namespace Ui
 
 		private void GetEventDaysRangeEx(DateTime eventDay, ref DateTime startDay, ref DateTime endDay)
 		{
-			Microsoft.Windows.Controls.SelectedDatesCollection selectedCollection = calendarPlay.SelectedDates;
+			System.Windows.Controls.SelectedDatesCollection selectedCollection = calendarPlay.SelectedDates;
 			if (selectedCollection.Count > 1)
 			{
 				startDay = selectedCollection[0];
@@ -674,7 +673,7 @@ namespace Ui
 				// the calendar's current selection.
 				GetCollectionMinMaxDates(_PlaybackSelectedDates, out startDay, out endDay);
 			}
-			else if (calendarPlay.SelectionMode == Microsoft.Windows.Controls.CalendarSelectionMode.SingleDate)
+			else if (calendarPlay.SelectionMode == System.Windows.Controls.CalendarSelectionMode.SingleDate)
 			{
 				if (calendarPlay.SelectedDate == null)
 				{
@@ -683,8 +682,8 @@ namespace Ui
 				startDay = calendarPlay.SelectedDate.Value;
 				endDay = startDay;
 			}
-			else if (calendarPlay.SelectionMode == Microsoft.Windows.Controls.CalendarSelectionMode.SingleRange ||
-				calendarPlay.SelectionMode == Microsoft.Windows.Controls.CalendarSelectionMode.MultipleRange)
+			else if (calendarPlay.SelectionMode == System.Windows.Controls.CalendarSelectionMode.SingleRange ||
+				calendarPlay.SelectionMode == System.Windows.Controls.CalendarSelectionMode.MultipleRange)
 			{
 				GetCollectionMinMaxDates(calendarPlay.SelectedDates, out startDay, out endDay);
 			}

@@ -15,8 +15,6 @@ using System.ServiceModel.Description;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
 using UiToolkit.Windows;
-using TimeLine = Ui.Controls.TimeLine;
-using EventTimeLine = Ui.Controls.EventTimeLine;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 using ComboBox = System.Windows.Controls.ComboBox;
@@ -348,7 +346,7 @@ namespace Ui
 			// Otherwise the indicator is centred with empty speed text.
 			if (isAutoPlay)
 			{
-				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.East;
+				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.Forward;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Ui.SDK.Speed.SPEED_1X);
 				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestSlow;
 				btnReversePlay.Type = UiToolkit.Controls.PlayerButtonType.PlayBackward;
@@ -360,7 +358,7 @@ namespace Ui
 			}
 			else
 			{
-				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.Center;
+				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = String.Empty;
 				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestSlow;
 				btnReversePlay.Type = UiToolkit.Controls.PlayerButtonType.PlayBackward;
@@ -390,7 +388,7 @@ namespace Ui
 		{
 			if (resetMode)
 			{
-				PlayerSlider.Mode = UiToolkit.Controls.TimeScale.NORMAL;
+				PlayerSlider.Mode = UiToolkit.Controls.TimeScale.Day;
 			}
 			ResetPlaySliderInOutTimeMethod(inTime, outTime);
 			PlayerSlider.SaveStartTime = null;

@@ -23,9 +23,7 @@ using UiToolkit.Controls;
 using UiToolkit.Windows;
 using Ui.Controls;
 using Ui.Data;
-using Ui.Helpers;
 using Ui.Properties;
-using Ui.Resources;
 using Ui.SDK;
 using Ui.Systems;
 using Ui.Windows;
@@ -139,7 +137,6 @@ namespace Ui
         private bool _IsCancelSearchEvent;
         private bool _IsPausePlay;
         private int _SetPlayTimeThreadId;
-        private bool _IsBuffering;
         private uint _PlaybackPreviousCHMap;
         private bool _IsActiveSearch;
         private uint _FragId;
@@ -681,8 +678,6 @@ namespace Ui
                 ResetControlMethod(GetViewTypeMethod());
             }));
         }
-
-        private delegate void ResultMsgDelegate();
 
         private void PlayerContainer_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {

@@ -163,7 +163,7 @@ namespace Ui.SDK
         /// <summary>
         /// Number of video channels the source reported (SDKShell.GetDeviceInfo).
         /// </summary>
-        public int ChannelNum
+        public ushort ChannelNum
         {
             get { return _ChannelNum; }
             set { _ChannelNum = value; }
@@ -228,7 +228,7 @@ namespace Ui.SDK
         private Hdd _Hdd;
         private LocalFile _LocalFile;
         private MultiFile _MultiFile;
-        private int _ChannelNum;
+        private ushort _ChannelNum;
         private int _AudioNum;
         private byte _CurrentChannel;
         private int _PlayBackTime;

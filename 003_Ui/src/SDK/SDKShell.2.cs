@@ -770,6 +770,13 @@ namespace Ui.SDK
             // Uses an empty metadata filter.
             return OpenDeviceSearchEvent(device, startSeconds, endSeconds, eventMask, new META_SEARCH_T(), totalOfStep, indexOfStep);
         }
+
+        internal static List<DISKMAP_T_P2> OpenDeviceSearchDiskmap(Device device, DateTime startTime, DateTime endTime, DiskmapScale dwScaleType,
+            int totalOfStep, int indexOfStep)
+        {
+            // Searches without an async callback: the statuses come back in the returned list only.
+            return OpenDeviceSearchDiskmap(device, startTime, endTime, dwScaleType, null, totalOfStep, indexOfStep);
+        }
         #endregion
     }
 }

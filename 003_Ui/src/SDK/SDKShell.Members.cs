@@ -185,7 +185,7 @@ namespace Ui.SDK
                 else
                 {
                     HDD_INFO hddInfo = ReadDeviceInfo<HDD_INFO>(hDevice, ref resultType);
-                    info.ChannelNum = (int)hddInfo.local_channels;
+                    info.ChannelNum = (ushort)hddInfo.local_channels;
                     info.AudioNum = CountBits(hddInfo.audio_map);
                     if (info.Hdd != null)
                     {

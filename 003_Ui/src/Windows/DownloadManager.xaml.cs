@@ -10,9 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 
 using Ui.SDK;
-using Ui.Windows.Child;
 
-using UiToolkit.Commons;
 using UiToolkit.Windows;
 
 namespace Ui.Windows

@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 
 using Ui.SDK;
 using Ui.Data;
-using UiToolkit.Controls.FileDialog;
 
 namespace Ui.Windows
 {
@@ -485,7 +484,7 @@ namespace Ui.Windows
                 {
                     // Only directory-search records set the available span; other event types are
                     // ignored.
-                    if (item.uiEventType != (uint)EventFlag.EVENT_OPENDIR_SEARCH) continue;
+                    if (item.uiEventType != (uint)EventType.SEGMENT) continue;
 
                     DateTime tmpStartTime = Share.ConvertToDateTime(item.nStartTime);
                     DateTime tmpEndTime = Share.ConvertToDateTime(item.nEndTime);

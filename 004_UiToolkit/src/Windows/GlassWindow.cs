@@ -20,6 +20,9 @@ namespace UiToolkit.Windows
         private const int WS_MINIMIZEBOX = 0x00020000;
         private const int WM_SETCURSOR = 0x0020;
         private const int WM_LBUTTONDOWN = 0x0201;
+        private const int WM_MOVE = 0x0003;
+        private const int WM_PARENTNOTIFY = 0x0210;
+        private const int WM_DEVICECHANGE = 0x0219;
         private const int HTERROR = -2;
 
         private bool _MaximizeBox = true;
@@ -41,6 +44,43 @@ namespace UiToolkit.Windows
         {
             add { AddHandler(NonClientAreaClickEvent, value); }
             remove { RemoveHandler(NonClientAreaClickEvent, value); }
+        }
+
+        /// <summary>
+        /// Raised when the system reports a device change (a drive plugged in or removed).
+        /// </summary>
+        public static readonly RoutedEvent DeviceChangeEvent =
+            EventManager.RegisterRoutedEvent("DeviceChange", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GlassWindow));
+
+        public event RoutedEventHandler DeviceChange
+        {
+            add { AddHandler(DeviceChangeEvent, value); }
+            remove { RemoveHandler(DeviceChangeEvent, value); }
+        }
+
+        /// <summary>
+        /// Raised when the window has moved, so video drawn into child windows can be redrawn.
+        /// </summary>
+        public static readonly RoutedEvent UpdateRenderEvent =
+            EventManager.RegisterRoutedEvent("UpdateRender", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GlassWindow));
+
+        public event RoutedEventHandler UpdateRender
+        {
+            add { AddHandler(UpdateRenderEvent, value); }
+            remove { RemoveHandler(UpdateRenderEvent, value); }
+        }
+
+        /// <summary>
+        /// Raised when the left button goes down anywhere in the window, also over child windows
+        /// (hosted video) that WPF's mouse events do not reach.
+        /// </summary>
+        public static readonly RoutedEvent LButtonDownEvent =
+            EventManager.RegisterRoutedEvent("LButtonDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GlassWindow));
+
+        public event RoutedEventHandler LButtonDown
+        {
+            add { AddHandler(LButtonDownEvent, value); }
+            remove { RemoveHandler(LButtonDownEvent, value); }
         }
         #endregion Routed Events
 
@@ -150,7 +190,25 @@ namespace UiToolkit.Windows
                     RaiseEvent(new RoutedEventArgs(NonClientAreaClickEvent, this));
                 }
             }
+            else if (msg == WM_DEVICECHANGE)
+            {
+                RaiseEvent(new RoutedEventArgs(DeviceChangeEvent, this));
+            }
+            else if (msg == WM_MOVE)
+            {
+                RaiseEvent(new RoutedEventArgs(UpdateRenderEvent, this));
+            }
+            else if (msg == WM_PARENTNOTIFY && (wParam.ToInt64() & 0xFFFF) == WM_LBUTTONDOWN)
+            {
+                RaiseEvent(new RoutedEventArgs(LButtonDownEvent, this));
+            }
             return IntPtr.Zero;
+        }
+
+        protected override void OnPreviewMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            RaiseEvent(new RoutedEventArgs(LButtonDownEvent, this));
         }
 
         /// <summary>
