@@ -708,6 +708,8 @@ namespace Ui
 		    catch (System.Exception)
 		    {
 		    }
+			// The export may have opened the download manager: keep it for its button and close.
+			this._DownloadManagerWindow = svWindow.DmWindow;
             
 			if (!svWindow.IsApply) return;
 

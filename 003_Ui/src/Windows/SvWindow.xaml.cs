@@ -27,6 +27,7 @@ namespace Ui.Windows
 
         internal DmWindow DmWindow
         {
+            get { return _DmWindow; }
             set { _DmWindow = value; }
         }
 
