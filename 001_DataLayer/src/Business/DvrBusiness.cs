@@ -55,9 +55,7 @@ namespace DataLayer.Business
                     if (dr["ColorIndex"] is DBNull == false) dvr.ColorIndex = Convert.ToInt32(dr["ColorIndex"].ToString());
                     if (dr["GroupID"] is DBNull == false) dvr.GroupID = Convert.ToInt32(dr["GroupID"].ToString());
                     if (dr["GroupName"] is DBNull == false)dvr.GroupName = Convert.ToString(dr["GroupName"]);
-                    // Template is read into ChannelBandwidth, and the next line then overwrites it
-                    // when ChannelBandwidth is not null; Template itself is never set here.
-                    if (dr["Template"] is DBNull == false) dvr.ChannelBandwidth = Convert.ToInt32(dr["Template"].ToString());
+                    if (dr["Template"] is DBNull == false) dvr.Template = Convert.ToInt32(dr["Template"].ToString());
                     if (dr["ChannelBandwidth"] is DBNull == false) dvr.ChannelBandwidth = Convert.ToInt32(dr["ChannelBandwidth"].ToString());
                     result.Add(dvr);
                 }

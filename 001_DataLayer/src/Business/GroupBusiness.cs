@@ -88,7 +88,7 @@ namespace DataLayer.Business
             list.Add(odp);
             // OleDb binds parameters by position, not by name, so this list must follow the order
             // of the question marks in the SQL.
-            odp = new OleDbParameter("@GroupID", OleDbType.VarChar);
+            odp = new OleDbParameter("@GroupID", OleDbType.Integer);
             odp.Value = group.GroupID;
             list.Add(odp);
             try

@@ -179,6 +179,7 @@ namespace Ui.SDK
                     info.AudioNum = dvrInfo.AudioNum;
                     info.Dvr.CompanyName = dvrInfo.company_name;
                     info.Dvr.VehicleID = dvrInfo.vehicle_id;
+                    info.Dvr.UniqueID = string.Format("{0}_{1}", info.Dvr.CompanyName, info.Dvr.VehicleID);
                     SetInputNameList(dvrInfo.input_description);
                     deviceInfo = dvrInfo;
                 }

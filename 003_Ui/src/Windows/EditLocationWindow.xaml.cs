@@ -245,10 +245,10 @@ namespace Ui.Windows
         private void ConvertRectLatLngPoint(double northEastLat, double northEastLng, double southWestLat, double southWestLng,
             out double northWestLat, out double northWestLng, out double southEastLat, out double southEastLng)
         {
-            northWestLat = southWestLat;
+            northWestLat = northEastLat;
             northWestLng = southWestLng;
 
-            southEastLat = northEastLat;
+            southEastLat = southWestLat;
             southEastLng = northEastLng;
         }
     }
