@@ -633,11 +633,11 @@ namespace Ui
 
 			// Playback is paused by reusing the play handlers, so the button states stay
 			// consistent before export.
-			if (btnForwardPlay.Type == PlayerButtonType.BUTTON_PAUSE)
+			if (btnForwardPlay.Type == PlayerButtonType.Pause)
 			{
 				btnForwardPlay_Click(btnForwardPlay, e);
 			}
-			else if (btnReversePlay.Type == PlayerButtonType.BUTTON_PAUSE)
+			else if (btnReversePlay.Type == PlayerButtonType.Pause)
 			{
 				btnReversePlay_Click(btnReversePlay, e);
 			}
@@ -727,15 +727,15 @@ namespace Ui
 			// The button states are switched before the device check. With no selected device they
 			// still change, the SDK is not called, and the mute toggle is skipped.
 			SpecialPlayerButtons(false, false, false);
-			if (btnReversePlay.Type == PlayerButtonType.BUTTON_REVERSE_PLAY)
+			if (btnReversePlay.Type == PlayerButtonType.PlayBackward)
 			{
 				PlayerSpeedIndicator.Direction = SpeedDirection.Reverse;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Speed.SPEED_1X);
 
-				btnDecreSpeed.Type = PlayerButtonType.BUTTON_BACKWARD;
-				btnReversePlay.Type = PlayerButtonType.BUTTON_PAUSE;
-				btnForwardPlay.Type = PlayerButtonType.BUTTON_FORWARD_PLAY;
-				btnIncreSpeed.Type = PlayerButtonType.BUTTON_FORWARD;
+				btnDecreSpeed.Type = PlayerButtonType.FastReverse;
+				btnReversePlay.Type = PlayerButtonType.Pause;
+				btnForwardPlay.Type = PlayerButtonType.PlayForward;
+				btnIncreSpeed.Type = PlayerButtonType.FastForward;
 
 				btnForwardPlay.ToolTip = "FORWARD PLAY";
 				btnReversePlay.ToolTip = "PAUSE";
@@ -753,16 +753,16 @@ namespace Ui
 				ResetPlayerSliderChangeRangeByDirection();
 				SDKShell.ViewInfoControl(device, ViewType.PLAY_VIEW, ViewInfoType.REVERSE_PLAY, Speed.SPEED_1X);
 			}
-			else if (btnReversePlay.Type == PlayerButtonType.BUTTON_PAUSE)
+			else if (btnReversePlay.Type == PlayerButtonType.Pause)
 			{
 				PlayerSpeedIndicator.Direction = SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = "PAU";
 
-				btnDecreSpeed.Type = PlayerButtonType.BUTTON_PREVIOUS_FRAME;
-				btnReversePlay.Type = PlayerButtonType.BUTTON_REVERSE_PLAY;
+				btnDecreSpeed.Type = PlayerButtonType.FrameBackward;
+				btnReversePlay.Type = PlayerButtonType.PlayBackward;
 
-				btnForwardPlay.Type = PlayerButtonType.BUTTON_FORWARD_PLAY;
-				btnIncreSpeed.Type = PlayerButtonType.BUTTON_NEXT_FRAME;
+				btnForwardPlay.Type = PlayerButtonType.PlayForward;
+				btnIncreSpeed.Type = PlayerButtonType.FrameForward;
 
 				btnForwardPlay.ToolTip = "FORWARD PLAY";
 				btnReversePlay.ToolTip = "REVERSE PLAY";
@@ -793,7 +793,7 @@ namespace Ui
 		private void btnForwardPlay_Click(object sender, RoutedEventArgs e)
 		{
 			SpecialPlayerButtons(false, false, false);
-			if (btnForwardPlay.Type == PlayerButtonType.BUTTON_FORWARD_PLAY)
+			if (btnForwardPlay.Type == PlayerButtonType.PlayForward)
 			{
 				// Resuming after a paused play seeks to the slider position and then turns the
 				// time callback back on. The flag is cleared so this happens only once.
@@ -810,11 +810,11 @@ namespace Ui
 				PlayerSpeedIndicator.Direction = SpeedDirection.Forward;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Speed.SPEED_1X);
 
-				btnDecreSpeed.Type = PlayerButtonType.BUTTON_BACKWARD;
-				btnReversePlay.Type = PlayerButtonType.BUTTON_REVERSE_PLAY;
+				btnDecreSpeed.Type = PlayerButtonType.FastReverse;
+				btnReversePlay.Type = PlayerButtonType.PlayBackward;
 
-				btnForwardPlay.Type = PlayerButtonType.BUTTON_PAUSE;
-				btnIncreSpeed.Type = PlayerButtonType.BUTTON_FORWARD;
+				btnForwardPlay.Type = PlayerButtonType.Pause;
+				btnIncreSpeed.Type = PlayerButtonType.FastForward;
 
 				btnForwardPlay.ToolTip = "PAUSE";
 				btnReversePlay.ToolTip = "REVERSE PLAY";
@@ -843,27 +843,27 @@ namespace Ui
 					SDKShell.ViewInfoControl(device, ViewType.PLAY_VIEW, ViewInfoType.FORWARD_PLAY, Speed.SPEED_1X);
 				}
 			}
-			else if (btnForwardPlay.Type == PlayerButtonType.BUTTON_PAUSE)
+			else if (btnForwardPlay.Type == PlayerButtonType.Pause)
 			{
 				// Tag records how the pause came about. It is null for a routed UI click and
-				// BUTTON_PAUSE for a call that passes no event source.
+				// Pause for a call that passes no event source.
 				if (e.Source != null)
 				{
 					btnForwardPlay.Tag = null;
 				}
 				else
 				{
-					btnForwardPlay.Tag = PlayerButtonType.BUTTON_PAUSE;
+					btnForwardPlay.Tag = PlayerButtonType.Pause;
 				}
 
 				PlayerSpeedIndicator.Direction = SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = "PAU";
 
-				btnDecreSpeed.Type = PlayerButtonType.BUTTON_PREVIOUS_FRAME;
-				btnReversePlay.Type = PlayerButtonType.BUTTON_REVERSE_PLAY;
+				btnDecreSpeed.Type = PlayerButtonType.FrameBackward;
+				btnReversePlay.Type = PlayerButtonType.PlayBackward;
 
-				btnForwardPlay.Type = PlayerButtonType.BUTTON_FORWARD_PLAY;
-				btnIncreSpeed.Type = PlayerButtonType.BUTTON_NEXT_FRAME;
+				btnForwardPlay.Type = PlayerButtonType.PlayForward;
+				btnIncreSpeed.Type = PlayerButtonType.FrameForward;
 
 				btnForwardPlay.ToolTip = "FORWARD PLAY";
 				btnReversePlay.ToolTip = "REVERSE PLAY";

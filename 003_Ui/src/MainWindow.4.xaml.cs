@@ -695,10 +695,10 @@ namespace Ui
 
         private void PlayerSlider_PreviewNowTimeChangedByDragStarted(object sender, RoutedEventArgs e)
         {
-            // Records whether playback was paused before the drag; the "Play" button type is taken
+            // Records whether playback was paused before the drag; the PlayForward button type is taken
             // to mean paused. Drag completion uses this to decide between resuming and seeking to
             // a frame.
-            _IsPausePlay = (btnForwardPlay.Type == PlayerButtonType.Play);
+            _IsPausePlay = (btnForwardPlay.Type == PlayerButtonType.PlayForward);
 
             var device = GetDeviceBySelectedListBoxItemMethod(ViewType.PLAY_VIEW);
 

@@ -520,9 +520,9 @@ namespace Ui
                         _IsFirstPlay = false;                       
                         _IsBuffering = true;
 
-                        // Setting the button to PLAY before the click handler runs makes that
+                        // Setting the button to Pause before the click handler runs makes that
                         // click act as a pause.
-                        btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.PLAY;
+                        btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.Pause;
                         btnForwardPlay_Click(btnForwardPlay, new RoutedEventArgs());
 
                         OpenStatusMessageMethod("Starting download...");                        
@@ -533,12 +533,12 @@ namespace Ui
                         // A pause during buffering goes through the button of the current play
                         // mode: forward or speed-changed play uses the forward button, and reverse
                         // play uses the reverse button.
-                        if (btnForwardPlay.Type == UiToolkit.Controls.PlayerButtonType.PLAY || btnIncreSpeed.Type == UiToolkit.Controls.PlayerButtonType.FASTER || btnDecreSpeed.Type == UiToolkit.Controls.PlayerButtonType.SLOWER)
+                        if (btnForwardPlay.Type == UiToolkit.Controls.PlayerButtonType.Pause || btnIncreSpeed.Type == UiToolkit.Controls.PlayerButtonType.FastForward || btnDecreSpeed.Type == UiToolkit.Controls.PlayerButtonType.FastReverse)
                         {
-                            btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.PLAY;
+                            btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.Pause;
                             btnForwardPlay_Click(btnForwardPlay, new RoutedEventArgs());
                         }
-                        else if (btnReversePlay.Type == UiToolkit.Controls.PlayerButtonType.PLAY)
+                        else if (btnReversePlay.Type == UiToolkit.Controls.PlayerButtonType.Pause)
                         {
                             btnReversePlay_Click(btnReversePlay, new RoutedEventArgs());
                         }
@@ -568,7 +568,7 @@ namespace Ui
                                 break;
                             }
 
-                            btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.PAUSE;
+                            btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.PlayForward;
                             btnForwardPlay_Click(btnForwardPlay, new RoutedEventArgs());
                         }                        
                         break;

@@ -39,8 +39,8 @@ namespace Ui
             }
             else if (btnDecreSpeed.Type == PlayerButtonType.FastReverse)
             {
-                btnReversePlay.Type = PlayerButtonType.Play;
-                btnForwardPlay.Type = PlayerButtonType.Forward;
+                btnReversePlay.Type = PlayerButtonType.PlayBackward;
+                btnForwardPlay.Type = PlayerButtonType.PlayForward;
                 btnReversePlay.ToolTip = "REVERSE PLAY";
                 btnForwardPlay.ToolTip = "FORWARD PLAY";
 
@@ -89,8 +89,8 @@ namespace Ui
                 // new speed.
                 bool isFirstPlayback = false;
 
-                btnReversePlay.Type = PlayerButtonType.Play;
-                btnForwardPlay.Type = PlayerButtonType.Forward;
+                btnReversePlay.Type = PlayerButtonType.PlayBackward;
+                btnForwardPlay.Type = PlayerButtonType.PlayForward;
                 btnReversePlay.ToolTip = "REVERSE PLAY";
                 btnForwardPlay.ToolTip = "FORWARD PLAY";
 
@@ -162,7 +162,7 @@ namespace Ui
             {
                 PlayerSpeedIndicator.Direction = SpeedDirection.Forward;
                 btnDecreSpeed.Type = PlayerButtonType.FastReverse;
-                btnReversePlay.Type = PlayerButtonType.Play;
+                btnReversePlay.Type = PlayerButtonType.PlayBackward;
                 btnForwardPlay.Type = PlayerButtonType.Pause;
                 btnIncreSpeed.Type = PlayerButtonType.FastForward;
 
@@ -188,8 +188,8 @@ namespace Ui
             // Mute is toggled by a press on the mute button itself, or when any control leaves
             // playback at forward 1X. Every other speed or direction takes the else branch, which
             // forces audio off and disables the button.
-            if ((sender as PlayerButton).Type == PlayerButtonType.Mute
-                || (sender as PlayerButton).Type == PlayerButtonType.Mute_Down
+            if ((sender as PlayerButton).Type == PlayerButtonType.Volume
+                || (sender as PlayerButton).Type == PlayerButtonType.Mute
                 || (btnForwardPlay.Type == PlayerButtonType.Pause
                 && PlayerSpeedIndicator.SpeedText == GetSpeedText(Speed.SPEED_1X)))
             {
@@ -197,8 +197,8 @@ namespace Ui
                 // IsSpecial marks that the user has set the mute state. After that, returning to
                 // 1X from another button must not toggle it again.
                 if (btnMute.IsSpecial
-                    && (sender as PlayerButton).Type != PlayerButtonType.Mute
-                    && (sender as PlayerButton).Type != PlayerButtonType.Mute_Down)
+                    && (sender as PlayerButton).Type != PlayerButtonType.Volume
+                    && (sender as PlayerButton).Type != PlayerButtonType.Mute)
                     return;
                 // A warning on the indicator forces the next toggle to unmute.
                 if (PlayerSpeedIndicator.IsWarning) _IsAudioMute = true;
@@ -231,11 +231,11 @@ namespace Ui
         {
             if (isMute)
             {
-                btnMute.Type = PlayerButtonType.Mute_Down;
+                btnMute.Type = PlayerButtonType.Mute;
             }
             else
             {
-                btnMute.Type = PlayerButtonType.Mute;
+                btnMute.Type = PlayerButtonType.Volume;
             }
         }
 

@@ -348,10 +348,10 @@ namespace Ui
 			{
 				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.Forward;
 				PlayerSpeedIndicator.SpeedText = GetSpeedText(Ui.SDK.Speed.SPEED_1X);
-				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestSlow;
+				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.FastReverse;
 				btnReversePlay.Type = UiToolkit.Controls.PlayerButtonType.PlayBackward;
 				btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.Pause;
-				btnIncreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestFast;
+				btnIncreSpeed.Type = UiToolkit.Controls.PlayerButtonType.FastForward;
 				btnMute.Type = (_IsAudioMute == false) ? UiToolkit.Controls.PlayerButtonType.Volume : UiToolkit.Controls.PlayerButtonType.Mute;
 				btnReversePlay.ToolTip = "REVERSE PLAY";
 				btnForwardPlay.ToolTip = "PAUSE";
@@ -360,10 +360,10 @@ namespace Ui
 			{
 				PlayerSpeedIndicator.Direction = UiToolkit.Controls.SpeedDirection.None;
 				PlayerSpeedIndicator.SpeedText = String.Empty;
-				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestSlow;
+				btnDecreSpeed.Type = UiToolkit.Controls.PlayerButtonType.FastReverse;
 				btnReversePlay.Type = UiToolkit.Controls.PlayerButtonType.PlayBackward;
 				btnForwardPlay.Type = UiToolkit.Controls.PlayerButtonType.PlayForward;
-				btnIncreSpeed.Type = UiToolkit.Controls.PlayerButtonType.BestFast;
+				btnIncreSpeed.Type = UiToolkit.Controls.PlayerButtonType.FastForward;
 				btnMute.Type = (_IsAudioMute == false) ? UiToolkit.Controls.PlayerButtonType.Volume : UiToolkit.Controls.PlayerButtonType.Mute;
 				btnReversePlay.ToolTip = "REVERSE PLAY";
 				btnForwardPlay.ToolTip = "FORWARD PLAY";
