@@ -65,7 +65,7 @@ namespace Ui
             bool scheduledTime = true;
             if (updateTimeBar)
             {
-                if (nBarStartTime <= 0 || nBarEndTime <= 0 || nTreeEndTime < nTreeStartTime)
+                if (nBarStartTime <= 0 || nBarEndTime <= 0 || nBarEndTime < nBarStartTime)
                 {
                     nBarStartTime = nTreeStartTime;
                     nBarEndTime = nTreeEndTime;
@@ -798,7 +798,7 @@ namespace Ui
                             }
                             else
                             {
-                                if (wmessage.Contains(msg) || wtag.Contains(msg))
+                                if (wmessage.Contains(msg) || wtag.Contains(tag))
                                 {
                                     continue;
                                 }

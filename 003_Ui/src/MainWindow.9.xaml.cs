@@ -496,8 +496,8 @@ namespace Ui
 
                 if (count < 0)
                 {
-                    // After slowing down, the countdown restarts from _RS_DetectCount.
-                    timer.Tag = _RS_DetectCount;
+                    // After slowing down, the countdown restarts from _RS_UIDetectCount.
+                    timer.Tag = _RS_UIDetectCount;
                     // With no device playing, detection keeps running but no speed change is made.
                     if (_CurrentPlayingDevice == null) return;
                     //  調整SpeedIndex
@@ -517,9 +517,9 @@ namespace Ui
             }
             else
             {
-                // Each on-time tick raises the countdown again, capped at _RS_DetectCount.
+                // Each on-time tick raises the countdown again, capped at _RS_UIDetectCount.
                 count++;
-                timer.Tag = count <= this._RS_DetectCount ? count : this._RS_DetectCount;
+                timer.Tag = count <= this._RS_UIDetectCount ? count : this._RS_UIDetectCount;
             }
 
 

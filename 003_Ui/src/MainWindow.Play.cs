@@ -144,9 +144,7 @@ namespace Ui
 		private void SearchDeviceSpecialMonthDiskmap(Device device, DateTime startTime)
 		{
 			DateTime startDay = GetMonthFirstDay(startTime);
-			// The end is computed from startTime, not startDay. It is exact only when startTime is
-			// already the first of the month.
-			DateTime endDay = startTime.AddMonths(1).AddSeconds(-1);
+			DateTime endDay = startDay.AddMonths(1).AddSeconds(-1);
 			SDKShell.AsyncDiskmapCallback asyncCallback = null;
 			if (device.Type == DeviceType.DEVICE_MULTI_FILE)
 			{
