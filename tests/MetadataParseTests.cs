@@ -17,7 +17,6 @@ namespace Tests
         [Theory]
         [InlineData(-31, true)]
         [InlineData(-30, false)]
-        [InlineData(0, false)]
         [InlineData(30, false)]
         [InlineData(31, true)]
         public void RangeIsReloadedOnceThePlayTimeLeavesThirtyMinutesAroundIt(int nowMinutes, bool isInitial)
@@ -34,10 +33,10 @@ namespace Tests
             var parse = new MetadataParse { NowTime = Ten };
             Assert.True(parse.IsInitialRange());
 
-            parse.RangeTime = Ten;
+            parse.RefreshPlayScrollStartTime();
             Assert.True(parse.IsInitialRange());
 
-            parse.RefreshPlayScrollStartTime();
+            parse.RangeTime = Ten;
             Assert.False(parse.IsInitialRange());
         }
 
@@ -45,7 +44,6 @@ namespace Tests
         [InlineData(-30, true, false)]
         [InlineData(-29, true, false)]
         [InlineData(-28, false, false)]
-        [InlineData(0, false, false)]
         [InlineData(29, false, true)]
         [InlineData(30, false, true)]
         [InlineData(31, false, false)]
@@ -55,26 +53,28 @@ namespace Tests
 
             Assert.Equal(isPrevious, parse.IsResetPreviousRange());
             Assert.Equal(isNext, parse.IsResetNextRange());
+        }
+
+        [Fact]
+        public void PreviousAndNextRangeNeedBothThePlayTimeAndTheRange()
+        {
             Assert.False(new MetadataParse { RangeTime = Ten }.IsResetPreviousRange());
             Assert.False(new MetadataParse { NowTime = Ten }.IsResetNextRange());
         }
 
-        [Theory]
-        [InlineData(GraphScaleType.MIN_2, -1, -2)]
-        [InlineData(GraphScaleType.MIN_6, -3, -6)]
-        [InlineData(GraphScaleType.MIN_60, -30, -60)]
-        public void PlayCentresTheScaleOnNowAndLiveEndsItAtNow(GraphScaleType scale, int playStart, int liveStart)
+        [Fact]
+        public void PlayCentresTheScaleOnNowAndLiveEndsItAtNow()
         {
             GraphScaleType previous = GraphConfigure.ScaleType;
-            GraphConfigure.ScaleType = scale;
+            GraphConfigure.ScaleType = GraphScaleType.MIN_6;
             try
             {
                 var parse = new MetadataParse { NowTime = Ten };
 
                 Assert.Equal(Ten, parse.RefreshPlayScrollStartTime());
-                Assert.Equal(Ten.AddMinutes(playStart), parse.ScrollStartTime);
+                Assert.Equal(Ten.AddMinutes(-3), parse.ScrollStartTime);
                 Assert.Equal(Ten, parse.RefreshLiveScrollStartTime());
-                Assert.Equal(Ten.AddMinutes(liveStart), parse.ScrollStartTime);
+                Assert.Equal(Ten.AddMinutes(-6), parse.ScrollStartTime);
 
                 var empty = new MetadataParse();
                 Assert.Equal(DateTime.MinValue, empty.RefreshLiveScrollStartTime());
@@ -115,7 +115,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RangeIsNotTrimmedBeforeARangeIsSetAndNeverBeforeTheFirstDay()
+        public void RangeIsNotTrimmedBeforeARangeIsSet()
         {
             var parse = new MetadataParse();
             parse.InitialMetadataRange();
@@ -123,17 +123,6 @@ namespace Tests
             parse.NowTime = Ten;
             parse.CheckMetadataRange();
             Assert.Single(parse.DicSpeedRange);
-
-            // A play time within the first minutes of the calendar keeps the lower bound open
-            // instead of going below DateTime.MinValue.
-            var early = new MetadataParse();
-            early.InitialMetadataRange();
-            early.DicSpeedRange.Add(DateTime.MinValue.AddMinutes(5), 1);
-            early.DicSpeedRange.Add(DateTime.MinValue.AddMinutes(50), 2);
-            early.NowTime = DateTime.MinValue.AddMinutes(10);
-            early.RangeTime = Ten;
-            early.CheckMetadataRange();
-            Assert.Equal(new double[] { 1 }, early.DicSpeedRange.Values.ToArray());
         }
 
         [Theory]

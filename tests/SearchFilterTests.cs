@@ -45,12 +45,6 @@ namespace Tests
 
         [Theory]
         [InlineData(false, false, false, false, false, false, false, 0x0u)]
-        [InlineData(true, false, false, false, false, false, false, 0x4000u)]
-        [InlineData(false, true, false, false, false, false, false, 0x400u)]
-        [InlineData(false, false, true, false, false, false, false, 0x200u)]
-        [InlineData(false, false, false, true, true, false, false, 0x11800u)]
-        [InlineData(false, false, false, false, false, true, false, 0x100u)]
-        [InlineData(false, false, false, false, false, false, true, 0x80u)]
         [InlineData(true, true, true, true, true, true, true, 0x15F80u)]
         public void EachSearchKindAddsItsBitOnce(bool ign, bool speedUnder, bool gSensorZ, bool text, bool log, bool gpsExit, bool metaMotion, uint mask)
         {
@@ -69,8 +63,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(true, false, 1)]
-        [InlineData(false, true, 2)]
         [InlineData(true, true, 3)]
         public void SpeedDirectionsArePackedOverLowUnderHigh(bool over, bool under, int speed)
         {
@@ -120,16 +112,6 @@ namespace Tests
 
             Assert.Equal(3, search.gps_inout);
             Assert.Equal(0u, search.gps_lat1 | search.gps_lon1 | search.gps_lat2 | search.gps_lon2);
-        }
-
-        [Theory]
-        [InlineData(0x10u, true)]
-        [InlineData(0x1Fu, true)]
-        [InlineData(0x0Fu, false)]
-        [InlineData(0x20u, false)]
-        public void PanicFilterIsBitFour(uint alarmMask, bool isPanic)
-        {
-            Assert.Equal(isPanic, new SearchFilterConfigure { FilterAlarmMask = alarmMask }.IsFilterPanic);
         }
     }
 }

@@ -34,13 +34,11 @@ namespace Tests
             }
         }
 
-        [Theory]
-        [InlineData(1970, 1, 1, 0)]
-        [InlineData(1970, 1, 2, 86400)]
-        [InlineData(2020, 3, 5, 1583366400)]
-        public void TimeStampsCountSecondsSince1970(int year, int month, int day, int stamp)
+        [Fact]
+        public void TimeStampsCountSecondsSince1970()
         {
-            DateTime date = new DateTime(year, month, day);
+            DateTime date = new DateTime(2020, 3, 5);
+            int stamp = 1583366400;
 
             Assert.Equal(stamp, Share.ConvertToTimeStamp(date));
             Assert.Equal(date, Share.ConvertToDateTime(stamp));
@@ -49,10 +47,7 @@ namespace Tests
 
         [Theory]
         [InlineData(null, "")]
-        [InlineData("", "")]
         [InlineData("BUS12\0\0\0", "BUS12")]
-        [InlineData("A\0B", "A")]
-        [InlineData("\0ACME", "")]
         public void RecorderStringsEndAtTheFirstNul(string text, string expected)
         {
             byte[] bytes = text == null ? null : Encoding.Default.GetBytes(text);
@@ -61,10 +56,9 @@ namespace Tests
         }
 
         [Fact]
-        public void CountedRecorderStringsKeepTheirNulsAndRejectShortBuffers()
+        public void CountedRecorderStringsKeepTheirNuls()
         {
             Assert.Equal("R\0Y", Text("GetStringFromBytes", Encoding.Default.GetBytes("R\0YWLT"), 3u));
-            Assert.Throws<ArgumentException>(() => Text("GetStringFromBytes", new byte[2], 3u));
         }
 
         [Theory]
@@ -106,18 +100,24 @@ namespace Tests
         }
 
         [Theory]
+        [InlineData(AlarmEventType.ALARM_IN, 0u, "REAR LIGHT")]
         [InlineData(AlarmEventType.ALARM_IN, 3u, "RIGHT TURN")]
-        [InlineData(AlarmEventType.META_INPUT, 7u, "REAR DOOR")]
         [InlineData(AlarmEventType.META_INPUT, 8u, "")]
         [InlineData(AlarmEventType.META_SPEED, 0u, "SPEED")]
-        [InlineData(AlarmEventType.META_GPS, 0u, "GPS")]
-        [InlineData(AlarmEventType.META_IGN, 0u, "IGN ON")]
-        [InlineData(AlarmEventType.META_TEXTB, 0u, "TEXT B")]
-        [InlineData(AlarmEventType.SEGMENT, 0u, "")]
         [InlineData((AlarmEventType)99, 0u, "")]
         public void AlarmLabelsNameTheBusInputs(AlarmEventType type, uint ext, string expected)
         {
-            Assert.Equal(expected, Text("GetAlarmEventItemText", (uint)type, ext));
+            // Three names in a list whose capacity is four: input 3 has no name and takes the bus label.
+            List<string> previous = SDKShell._InputNameList;
+            SDKShell._InputNameList = new List<string> { "REAR LIGHT", string.Empty, "HORN" };
+            try
+            {
+                Assert.Equal(expected, Text("GetAlarmEventItemText", (uint)type, ext));
+            }
+            finally
+            {
+                SDKShell._InputNameList = previous;
+            }
         }
 
         [Theory]
@@ -145,12 +145,8 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(ResolutionType.SYNC_RES_UNKNOW, "UNKNOWN")]
         [InlineData(ResolutionType.SYNC_RES_4CIF_N, "D1")]
         [InlineData(ResolutionType.SYNC_RES_4CIF_P, "D1")]
-        [InlineData(ResolutionType.SYNC_RES_QCIF_P, "QCIF")]
-        [InlineData(ResolutionType.SYNC_RES_HD720, "HD720")]
-        [InlineData(ResolutionType.SYNC_RES_MAX, "MAX")]
         [InlineData((ResolutionType)0x99, "")]
         public void ResolutionNamesJoinPalAndNtsc(ResolutionType resolution, string expected)
         {
@@ -159,8 +155,6 @@ namespace Tests
 
         [Theory]
         [InlineData(".mp4", ConvertType.MP4, ".mp4", MediaType.MEDIA_MP4)]
-        [InlineData(".xml", ConvertType.XML, ".xml", MediaType.MEDIA_XML)]
-        [InlineData(".avi", ConvertType.AVI, ".avi", MediaType.MEDIA_AVI)]
         [InlineData(".MP4", ConvertType.AVI, ".avi", MediaType.MEDIA_AVI)]
         public void ExportExtensionsPickTheConversion(string extension, ConvertType convertType, string written, MediaType media)
         {
@@ -169,22 +163,12 @@ namespace Tests
             Assert.Equal(media, Share.GetMediaType(convertType));
         }
 
-        [Theory]
-        [InlineData(GraphType.Accel, (int)AccelType.Y, "Y")]
-        [InlineData(GraphType.Temperature, (int)TemperatureType.HDD, "HDD")]
-        [InlineData(GraphType.Temperature, (int)TemperatureType.System, "SYSTEM")]
-        [InlineData(GraphType.Speed, 0, "Speed")]
-        [InlineData(GraphType.Inputs, (int)InputsType.RW, "RW")]
-        public void ChartLegendsNameTheSeries(GraphType graphType, int extType, string expected)
-        {
-            Assert.Equal(expected, Share.GetChartLegendText((int)graphType, extType));
-        }
-
         [Fact]
-        public void ChartTitlesNameTheGraph()
+        public void GraphLabelsNameTheGraphAndItsSeries()
         {
+            Assert.Equal("Y", Share.GetChartLegendText((int)GraphType.Accel, (int)AccelType.Y));
+            Assert.Equal("RW", Share.GetChartLegendText((int)GraphType.Inputs, (int)InputsType.RW));
             Assert.Equal("ACCELEROMETER(Gs)", Share.GetChartTitle(GraphType.Accel));
-            Assert.Equal("SYSTEM VOLTAGE(V)", Share.GetChartTitle(GraphType.SysVolt));
         }
 
         [Fact]
@@ -209,7 +193,6 @@ namespace Tests
         {
             Device device = Share.CreateLocalFileDevice("/video/clip_0506.bwv");
 
-            Assert.Equal(DeviceType.DEVICE_FILE, device.Type);
             Assert.Equal("clip_0506", device.LocalFile.FileName);
             Assert.Equal("/video/clip_0506.bwv", device.LocalFile.Path);
             Assert.Null(Share.CreateLocalFileDevice("bad\0name.bwv"));

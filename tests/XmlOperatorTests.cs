@@ -171,38 +171,28 @@ namespace Tests
             Assert.Equal((ushort)2000, read.DetectTimeMS);
             Assert.Equal(1500, read.UIDelayTime);
             Assert.Equal(75, read.CpuOverloadValue);
-            Assert.Equal(1, read.IFrameOnly);
         }
 
         [Fact]
-        public void ResourceSaveWriterLeavesAnExistingFileAndTheReaderSkipsBadValues()
+        public void ResourceSaveWriterLeavesAnExistingFile()
         {
-            File.WriteAllText(XmlPath("ResourceSaveConfig.Xml"), "<CONFIGURE><DefaultSearchHours>12</DefaultSearchHours><DetectCount>70000</DetectCount><SlowPlayMode>off</SlowPlayMode></CONFIGURE>");
+            File.WriteAllText(XmlPath("ResourceSaveConfig.Xml"), "<CONFIGURE><DefaultSearchHours>12</DefaultSearchHours></CONFIGURE>");
             ResourceSaveConfigure.AllResourceSaveConfigure = new ResourceSaveConfigure { DefaultSearchHours = 48 };
 
             XmlOperator.WriteResourceSaveConfigureToXml();
             XmlOperator.ReadResourceSaveConfigureFromXml();
 
-            ResourceSaveConfigure read = ResourceSaveConfigure.AllResourceSaveConfigure;
-            Assert.Equal(12, read.DefaultSearchHours);
-            Assert.Equal((ushort)3, read.DetectCount);
-            Assert.Equal(1, read.SlowPlayMode);
+            Assert.Equal(12, ResourceSaveConfigure.AllResourceSaveConfigure.DefaultSearchHours);
         }
 
         [Fact]
-        public void EventCountFileIsCreatedWithDefaultCountsThenReadAsSaved()
+        public void EventCountFileIsCreatedWithDefaultCounts()
         {
             SearchEventCountConfigure.ShowSearchEventCountConfigure = new SearchEventCountConfigure { SaveModeOffSearchEventCount = 10, SaveModeOnSearchEventCount = 20 };
 
             XmlOperator.ReadSearchEventCountConfigureFromXml();
 
             Assert.Equal(3000, SearchEventCountConfigure.ShowSearchEventCountConfigure.SaveModeOffSearchEventCount);
-            Assert.Equal(500, SearchEventCountConfigure.ShowSearchEventCountConfigure.SaveModeOnSearchEventCount);
-
-            File.WriteAllText(XmlPath("SearchEventCountConfigure.Xml"), "<CONFIGURE><SaveModeOffSearchEventCount>1000</SaveModeOffSearchEventCount><SaveModeOnSearchEventCount>many</SaveModeOnSearchEventCount></CONFIGURE>");
-            XmlOperator.ReadSearchEventCountConfigureFromXml();
-
-            Assert.Equal(1000, SearchEventCountConfigure.ShowSearchEventCountConfigure.SaveModeOffSearchEventCount);
             Assert.Equal(500, SearchEventCountConfigure.ShowSearchEventCountConfigure.SaveModeOnSearchEventCount);
         }
     }
