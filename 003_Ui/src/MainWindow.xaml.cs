@@ -720,7 +720,7 @@ namespace Ui
 
         private double GRID_NAVGATION_MIN_WIDTH;
 
-        private static IPTool _IPTOOL = new IPTool();
+        private static IPTool _IPTOOL;
 
         private void MessageBoxExShow(string msg, string caption, MessageBoxButtonEx button, MessageBoxImage icon)
         {

@@ -132,8 +132,7 @@ namespace Ui.Windows
         private void cmbRemovable_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             LbList.Items.Clear();
-            // Index 0 is never parsed, so the first drive in the list does not load folders.
-            if (cmbRemovable.SelectedIndex > 0)
+            if (cmbRemovable.SelectedIndex >= 0)
             {
                 ParseFolderTreeStructure(cmbRemovable.SelectedValue.ToString());
             }

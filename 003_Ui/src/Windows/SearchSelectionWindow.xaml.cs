@@ -391,6 +391,8 @@ namespace Ui.Windows
             EndTime = endTime ?? DateTime.Now.Date.AddDays(1).AddSeconds(-1);
             dpStart.SelectedDate = StartTime;
             dpEnd.SelectedDate = EndTime;
+            tpStart.SelectedTime = StartTime.Value.TimeOfDay;
+            tpEnd.SelectedTime = EndTime.Value.TimeOfDay;
         }
 
         private void SearchSegmentStarted()

@@ -123,6 +123,8 @@ namespace Ui.Windows
             // StartTime and EndTime must be set before the window loads. A null value throws here.
             dpStart.SelectedDate = StartTime.Value;
             dpEnd.SelectedDate = EndTime.Value;
+            tpStart.SelectedTime = StartTime.Value.TimeOfDay;
+            tpEnd.SelectedTime = EndTime.Value.TimeOfDay;
 
             TimeSpan duration = EndTime.Value.Subtract(StartTime.Value);
             // Colons are removed so the duration can appear in a file name. For example, 01:02:03
