@@ -9,6 +9,7 @@ namespace DataLayer.Entities {
 	/// Holds one time span. Nothing checks that EndTime is not earlier than StartTime, and both
 	/// default to DateTime.MinValue until set.
 	/// </summary>
+	[System.Serializable]
 	public class MultiFileChild : INotifyPropertyChanged {
 		
 		#region - Constructor -
