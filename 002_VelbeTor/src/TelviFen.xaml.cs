@@ -249,13 +249,15 @@ namespace VelbeTor
 
         /// <summary>
         /// Opens a TCP connection to port 80 of the map host and blocks until it connects or
-        /// throws; the client is not closed here, and the result is also stored in _IsMapConnected.
+        /// throws; the client is closed afterwards, and the result is also stored in _IsMapConnected.
         /// </summary>
         private bool IsConnectAvailable()
         {
-            System.Net.Sockets.TcpClient tcpc = new System.Net.Sockets.TcpClient();
-            tcpc.Connect("maps.google.com", 80);
-            _IsMapConnected = tcpc.Connected;
+            using (System.Net.Sockets.TcpClient tcpc = new System.Net.Sockets.TcpClient())
+            {
+                tcpc.Connect("maps.google.com", 80);
+                _IsMapConnected = tcpc.Connected;
+            }
             return _IsMapConnected;       
         }
         public bool IsMapConnected
