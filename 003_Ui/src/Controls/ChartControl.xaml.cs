@@ -22,6 +22,7 @@ namespace Ui.Controls
         private GraphType _GraphType;
         private Dictionary<InputsType, double> _dicDynamicInputsAxisY;
         private DateTime? sameTime = null;
+        private Dictionary<DateTime, Dictionary<InputsType, bool>> sameInputsData = null;
 
         public ChartControl()
         {
@@ -358,10 +359,10 @@ namespace Ui.Controls
             Dictionary<DateTime, Dictionary<InputsType, bool>> dictionary)
         {
             #region
-            // Returns when the base time is the same as on the last completed redraw, so a
-            // repeated call for the same window leaves the current plot in place. A null base time
-            // matches the initial null, so the first call with no base time is skipped.
-            if (baseTime == this.sameTime)
+            // Returns when the base time and the data are the same as on the last completed
+            // redraw, so a repeated call for the same window and data leaves the current plot in
+            // place. New data for the same window is always drawn.
+            if (baseTime == this.sameTime && dictionary == this.sameInputsData)
             {
                 return;
             }
@@ -487,6 +488,7 @@ namespace Ui.Controls
             // Stored only after a full redraw, so early returns above never mark a base time as
             // done.
             this.sameTime = baseTime;
+            this.sameInputsData = dictionary;
             #endregion
         }
 
