@@ -274,7 +274,7 @@ namespace Ui
 
                                 if ((alarmEvt.nStartTime - evt.nStartTime) <= alarmEvt.nPreAlarm)
                                 {
-                                    newEvt.nPreAlarm = alarmEvt.nStartTime - evt.nStartTime;
+                                    newEvt.nPreAlarm = Math.Max(0, alarmEvt.nStartTime - evt.nStartTime);
                                 }
                                 else
                                 {
@@ -467,9 +467,9 @@ namespace Ui
                         continue;
                     }
 
-                    // When the alarm shares the segment's start, only the tail after the alarm
+                    // When the alarm starts at or before the segment's start, only the tail after the alarm
                     // remains. If the alarm reaches the segment's end or beyond, nothing remains.
-                    if (alarmSegment.StartTime == rSegment.StartTime)
+                    if (alarmSegment.StartTime <= rSegment.StartTime)
                     {
                         if (alarmSegment.EndTime < rSegment.EndTime)
                         {
@@ -482,9 +482,9 @@ namespace Ui
                     }
 
 
-                    // When the alarm shares the segment's end, only the head before the alarm
+                    // When the alarm ends at or after the segment's end, only the head before the alarm
                     // remains.
-                    if (alarmSegment.EndTime == rSegment.EndTime)
+                    if (alarmSegment.EndTime >= rSegment.EndTime)
                     {
                         if (alarmSegment.StartTime > rSegment.StartTime)
                         {
@@ -748,10 +748,19 @@ namespace Ui
 
         private void PlayerSlider_NowTimeChangedByDragCompleted(object sender, RoutedEventArgs e)
         {
-            // A drop outside every segment leaves playback where it was, and only resumes the time
-            // callback.
+            // A drop outside every segment leaves playback where it was, and resumes the time
+            // callback and, if it was playing, the recorder.
             if (!IsInSegmentRange())
             {
+                if (!_IsPausePlay)
+                {
+                    ResetPlayerSliderChangeRangeByDirection();
+                    var device = GetDeviceBySelectedListBoxItemMethod(ViewType.PLAY_VIEW);
+                    if (device != null && device.Type == DeviceType.DEVICE_DVR)
+                    {
+                        SDKShell.ViewInfoControl(device, ViewType.PLAY_VIEW, ViewInfoType.FORWARD_PLAY, Speed.SPEED_1X);
+                    }
+                }
                 SDKShell.PauseCallback(CallbackType.STATUS_VIDEO_TIME, false);
                 return;
             }
