@@ -35,7 +35,7 @@ namespace Ui
                 // Only days whose calendar button has a Tag are allowed to extend the range. An
                 // untagged day leaves the slider as it is.
                 Microsoft.Windows.Controls.Primitives.CalendarDayButton dayButton = calendar.FindDayButtonFromDay(dt.Value);
-                if (dayButton.Tag == null)
+                if (dayButton == null || dayButton.Tag == null)
                 {
                     Console.WriteLine("NO DATA!");
                     return;
@@ -657,7 +657,7 @@ namespace Ui
             DateTime outTime = PlayerSlider.OutTime.Value;
 
             //make sure NowTime drag waste time do not consider
-            if (nowTime >= inTime && nowTime <= outTime || nowTime <= inTime ^ nowTime >= outTime)
+            if (nowTime >= inTime && nowTime <= outTime)
             {
                 return;
             }
