@@ -147,6 +147,8 @@ namespace Ui
 
             foreach (string key in dicDeviceList.Keys)
             {
+                devicesAtTheSameDisk = new List<Device>();
+
                 if (!_DicRemovableDeviceList.ContainsKey(key))
                 {
                     // New device added, attach file system watcher to listen.
