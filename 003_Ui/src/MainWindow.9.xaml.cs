@@ -350,6 +350,11 @@ namespace Ui
             // folder.
             DirectoryInfo dir = new DirectoryInfo(String.Format(@"{0}VALRADOR Image Viewer", Share.GetTempPath()));
 
+            if (!dir.Exists)
+            {
+                return;
+            }
+
             foreach (FileInfo fi in dir.GetFiles("TempBMP*.bmp"))
             {
                 fi.Delete();
