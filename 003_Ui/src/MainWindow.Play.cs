@@ -537,7 +537,7 @@ namespace Ui
 		// Solve Space key and MouseLeftButtonUp problem
 		private void DayButton_KeyUp(object sender, KeyEventArgs e)
 		{
-			if ((e.Key & Key.RightCtrl) == 0)
+			if (e.Key != Key.Space)
 			{
 				return;
 			}
