@@ -132,6 +132,7 @@ namespace Ui
 				// PlayerContainer.Children during the loop.
 				for (int i = count - 1; i >= 0; i--)
 				{
+					if (i >= PlayerContainer.Children.Count) continue;
 					Systems.MdiChild mdiChild = PlayerContainer.Children[i];
 					Controls.PlayerLayout playerLayout = mdiChild.Content as Controls.PlayerLayout;
 					if (playerLayout != null && playerLayout.Device != null)
@@ -214,6 +215,7 @@ namespace Ui
 					{
 						return;
 					}
+					lock (_OnlineDeviceList)
 					foreach (UInt32 uID in _OnlineDeviceList.Keys)
 					{
 						// Online status is matched by substring of the discovered IP string, not
@@ -252,6 +254,7 @@ namespace Ui
 					{
 						return;
 					}
+					lock (_OnlineDeviceList)
 					foreach (UInt32 uID in _OnlineDeviceList.Keys)
 					{
 						if (device != null && _OnlineDeviceList[uID].Contains(device.Dvr.IP))
