@@ -59,6 +59,7 @@ namespace Ui.SDK
         {
             if (playerSlider == null) return;
 
+            BindingOperations.ClearBinding(playerSlider, PlayerSlider.BufferStartTimeProperty);
             BindingOperations.ClearBinding(playerSlider, PlayerSlider.BufferEndTimeProperty);
         }
 
