@@ -208,8 +208,8 @@ namespace Ui.SDK
                         {
                             // Each item sits eventSize bytes after the previous one in the
                             // unmanaged buffer, so item i is read at pResult + eventSize * i. The
-                            // address goes through ToInt32, so it is cut to 32 bits.
-                            EVENT_T_P2 item = (EVENT_T_P2)(Marshal.PtrToStructure((IntPtr)(pResult.ToInt32() + eventSize * i), typeof(EVENT_T_P2)));
+                            // address is computed in 64 bits, so it keeps its full width.
+                            EVENT_T_P2 item = (EVENT_T_P2)(Marshal.PtrToStructure(new IntPtr(pResult.ToInt64() + (long)eventSize * i), typeof(EVENT_T_P2)));
 
                             // 搜寻事件范围不符,所以事件结束时间小于搜寻的开始时间和事件开始时间大于搜寻的结束时间 就排除掉
                             // 因为贴图粒度可小于秒鐘. 所以不能用禎時間來取，需要小於的開始時間bug [160811]
