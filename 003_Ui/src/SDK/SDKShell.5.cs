@@ -419,11 +419,9 @@ namespace Ui.SDK
             IntPtr devicePtr = _DicArchiveDevicePtr[device][device.Key];
             bool isSharedPtr = false;
             if (device.Type == DeviceType.DEVICE_DVR
-                && _DicArchiveDevicePtr.Count > 0
-                && _DicArchiveDevicePtr.ContainsKey(device)
-                && _DicArchiveDevicePtr[device].ContainsKey(device.Key))
+                && _DicCurrentDevicePtr.ContainsKey(device.Key))
             {
-                isSharedPtr = devicePtr == _DicArchiveDevicePtr[device][device.Key];
+                isSharedPtr = devicePtr == _DicCurrentDevicePtr[device.Key];
             }
 
             // The cache entry is removed before closing, so a failed close still leaves no stale
@@ -671,10 +669,25 @@ namespace Ui.SDK
                 IntPtr devicePtr = IntPtr.Zero;
                 OPEN_DEVICE_PARAM_T deviceParam = CreateDeviceParam(device);
                 result = SdkShellInitialSource(ref devicePtr, device.Type, deviceParam.dwModal, 0);
-                SdkShellOpenSource(devicePtr, ref deviceParam, ViewType.SEARCH, 0);
+                if (result < 0)
+                {
+                    return false;
+                }
+                result = SdkShellOpenSource(devicePtr, ref deviceParam, ViewType.SEARCH, 0);
+                if (result < 0)
+                {
+                    CloseShellSource(devicePtr, deviceParam.dwModal);
+                    return false;
+                }
 
                 IntPtr infoPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DISK_TIME_INFO)));
-                SdkShellGetDiskTimeInfo(devicePtr, infoPtr);
+                result = SdkShellGetDiskTimeInfo(devicePtr, infoPtr);
+                if (result < 0)
+                {
+                    Marshal.FreeHGlobal(infoPtr);
+                    CloseShellSource(devicePtr, deviceParam.dwModal);
+                    return false;
+                }
                 DISK_TIME_INFO diskTimeInfo = (DISK_TIME_INFO)Marshal.PtrToStructure(infoPtr, typeof(DISK_TIME_INFO));
                 startTime = diskTimeInfo.rec_start_time;
                 endTime = diskTimeInfo.rec_end_time;
@@ -697,9 +710,9 @@ namespace Ui.SDK
                 {
                     ShellMessage("***** GetDiskTime Exception + " + ex.Message, new EventArgs());
                 }
+                result = int.MinValue;
             }
-            // Reflects only SdkShellInitialSource; an exception after it is logged and still
-            // returns that result.
+            // Reflects the last SDK call made; an exception is logged and returns false.
             return result >= 0;
         }
 
