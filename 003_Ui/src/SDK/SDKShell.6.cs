@@ -425,16 +425,15 @@ namespace Ui.SDK
                             }
                             break;
                         case 112:
-                            // Results -1 and -2 are logged and return early only when a logger is
-                            // attached. Without a logger they fall through and are treated as a
-                            // real sector error.
+                            // Results -1 and -2 are logged when a logger is attached and always
+                            // return early, so they are not treated as a real sector error.
                             if ((int)pData == -1 || (int)pData == -2)
                             {
                                 if (DebugLogEvent != null)
                                 {
                                     DebugLogEvent("<#:6820> STATUS_DISK_READ_SECTOR_ERROR return: " + pData.ToString(), new EventArgs());
-                                    return 0;
                                 }
+                                return 0;
                             }
                             StatusText = "DISK READ SECTOR ERROR";
                             if (AsyncInvokeCallback != null)
@@ -701,9 +700,9 @@ namespace Ui.SDK
                 {
                     for (int idxCount = 0; idxCount < iCountData; idxCount++)
                     {
-                        // ToInt32 truncates addresses in a 64-bit process. The record stride is
+                        // ToInt64 keeps the full address in a 64-bit process. The record stride is
                         // the marshalled size of META_DATA_EXT.
-                        IntPtr pos = new IntPtr(pMetaData.ToInt32() + idxCount * Marshal.SizeOf(typeof(META_DATA_EXT)));
+                        IntPtr pos = new IntPtr(pMetaData.ToInt64() + (long)idxCount * Marshal.SizeOf(typeof(META_DATA_EXT)));
                         META_DATA_EXT data = (META_DATA_EXT)Marshal.PtrToStructure(pos, typeof(META_DATA_EXT));
                         list.Add(data);
                     }
