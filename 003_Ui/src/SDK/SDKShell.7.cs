@@ -541,8 +541,8 @@ namespace Ui.SDK
                         {
                             // Parsed with the invariant culture because the text was built with a
                             // '.' separator regardless of locale.
-                            double temp_system = double.Parse(sys_temp_string, CultureInfo.InvariantCulture);
-                            double temp_hdd = double.Parse(hdd_temp_string, CultureInfo.InvariantCulture);
+                            double temp_system = ((metadata.sys_temp & 128) > 0 ? -1.0 : 1.0) * double.Parse(sys_temp_string, CultureInfo.InvariantCulture);
+                            double temp_hdd = ((metadata.hd_temp & 128) > 0 ? -1.0 : 1.0) * double.Parse(hdd_temp_string, CultureInfo.InvariantCulture);
 
                             if (temp.DicSystemVolt.ContainsKey(nowTime) == false)
                             {
