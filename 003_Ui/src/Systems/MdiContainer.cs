@@ -225,19 +225,25 @@ namespace Ui.Systems
             }
 
             // Player hosts are collapsed while the layout switches and shown again afterwards.
-            // SetHostVisible also runs on the early returns after this point, because those
-            // returns sit before it in the same block.
+            // SetHostVisible also runs on the early returns after this point, because each of
+            // those returns calls it first.
             SetHostCollapsed(_PreviousIndex);
 
             
             if (_PreviousIndex >= 0)
             {
                 if (_PreviousIndex >= windowCanvas.Children.Count)
+                {
+                    SetHostVisible(_PreviousIndex);
                     return;
+                }
 
                 MdiChild mdiChild = windowCanvas.Children[_PreviousIndex] as MdiChild;
                 if (mdiChild == null || mdiChild.IsMouseOverSystemButton)
+                {
+                    SetHostVisible(_PreviousIndex);
                     return;
+                }
 
                 // switch layout
                 if (this.LayoutType == MultiGridType.Narrow_1) // do recover
