@@ -346,6 +346,8 @@ public partial class MessageBoxDialog : UIToolkit.GlassWindow
 
         Width = this.MaxinumWidth;
         Height = this.MaxinumHeight;
+        Measure(new Size(Width, Height));
+        Arrange(new Rect(0, 0, Width, Height));
         MaxLayoutWidth = Grid.RenderSize.Width;
         MaxLayoutHeight = Grid.RenderSize.Height;
 
