@@ -255,6 +255,10 @@ namespace Ui.Windows
             foreach (string file in files)
             {
                 string fullFileName = Path.Combine(directoryName, file);
+                // Only the export's own files: same base name, or its channel files "_CHnn".
+                string name = Path.GetFileName(fullFileName);
+                if (!Path.GetFileNameWithoutExtension(name).Equals(fileName, StringComparison.OrdinalIgnoreCase) &&
+                    !name.StartsWith(fileName + "_CH", StringComparison.OrdinalIgnoreCase)) continue;
                 if (!File.Exists(fullFileName)) continue;
 
                 try
