@@ -42,6 +42,7 @@ namespace Ui.Windows
             // Its state is in the lowest two bits, CH8's in bits 14 and 15.
             if (_DvrClone != null || _ChannelBandwidth != int.MinValue)
             {
+                if (_ChannelBandwidth == int.MinValue) _ChannelBandwidth = _DvrClone.ChannelBandwidth;
                 // Padding to 16 digits makes every two-digit slice exist even when the upper
                 // channels are zero.
                 string strChannelBandwidth = Convert.ToString(_ChannelBandwidth, 2).PadLeft(16, '0');
