@@ -164,7 +164,7 @@ namespace Ui.Windows
                     // Tag holds the zero-based input index. The name list must have an entry at
                     // that index for the label to be replaced.
                     int index = int.Parse(checkBox.Tag as string);
-                    if ((SDKShell._InputNameList.Count > 0) && (SDKShell._InputNameList[index] != string.Empty))
+                    if ((SDKShell._InputNameList.Count > index) && (SDKShell._InputNameList[index] != string.Empty))
                     {
                         checkBox.Content = ($"{index + 1} - " + SDKShell._InputNameList[index]);
                     }
@@ -505,6 +505,11 @@ namespace Ui.Windows
                         minStartTime = startTime;
                     if (maxEndTime > endTime)
                         maxEndTime = endTime;
+                }
+                else
+                {
+                    minStartTime = startTime;
+                    maxEndTime = endTime;
                 }
             }
 
