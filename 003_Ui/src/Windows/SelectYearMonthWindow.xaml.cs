@@ -331,6 +331,7 @@ namespace Ui.Windows
                 // The year is stored as an int. LbYear_SelectionChanged parses it back from the
                 // Content text.
                 item.Content = dateTime.Year;
+                item.IsEnabled = !_IsSearchDiskmap;
                 listbox.Items.Add(item);
             }
             else
