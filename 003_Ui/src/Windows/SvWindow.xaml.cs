@@ -164,7 +164,7 @@ namespace Ui.Windows
         private void FileNameUpdate(object sender, RoutedEventArgs e)
         {
             // A name the user edited by hand is never overwritten by time-picker changes.
-            if (txtFile.Text != TextFileEdit) 
+            if (txtFile.Text != TextFileEdit || !dpStart.SelectedDate.HasValue) 
             {
                 return;
             }
