@@ -620,13 +620,19 @@ namespace UiToolkit.Controls
         /// </summary>
         private void InitSliderTime()
         {
-            // Both are set to the same non-null time so that a window can still be built when
-            // NowTime is null. The day window then starts at midnight of that date.
-            InTime = new DateTime(1970, 1, 1);
-            OutTime = new DateTime(1970, 1, 1);
+            // When not supplied, both are set to the same non-null time so that a window can still
+            // be built when NowTime is null. The day window then starts at midnight of that date.
+            if (InTime == null)
+            {
+                SetCurrentValue(InTimeProperty, new DateTime(1970, 1, 1));
+            }
+            if (OutTime == null)
+            {
+                SetCurrentValue(OutTimeProperty, new DateTime(1970, 1, 1));
+            }
             
             ResetStartEndTimeWhenModeChanged(Mode);
-            RefreshSliderByStartNowTimeMode(Mode, DayModeStartTime, NowTime);
+            RefreshSliderByMode(Mode);
             ResetBindingScaleDate(Mode);
             ResetScaleText(Mode);
             SetBindingThumbsTooltip();
@@ -1682,18 +1688,18 @@ namespace UiToolkit.Controls
             ui.IsSpecifiedDateAsStart = false;
             if (ui.Mode == TimeScale.Day)
             {
-                ui.DayModeStartTime = date;
                 ui.DayModeEndTime = date.AddSeconds(_DAY_MaxSecs);
+                ui.DayModeStartTime = date;
             }
             else if (ui.Mode == TimeScale.Hour)
             {
-                ui.HourModeStartTime = date;
                 ui.HourModeEndTime = date.AddSeconds(_HOUR_MaxSecs);
+                ui.HourModeStartTime = date;
             }
             else if (ui.Mode == TimeScale.Minute)
             {
-                ui.MinuteModeStartTime = date;
                 ui.MinuteModeEndTime = date.AddSeconds(_MINUTE_MaxSecs);
+                ui.MinuteModeStartTime = date;
             }
         }
         #endregion 界限时间方法
@@ -1762,11 +1768,12 @@ namespace UiToolkit.Controls
             {
                 return;
             }
-            // The pointer is redrawn in the current window first. The paging checks run
-            // afterwards, and if they move the window, the start-changed handler redraws again.
-            ui.RefreshSliderByNowTime(nowValue);//必须重绘刻度
+            // The paging checks run first, while the pointer still reflects the current window.
+            // If they move the window, the start-changed handler redraws; the pointer is then
+            // redrawn in the resulting window.
             ui.ResetStartEndTimeWhenMoveToJumpTime(nowValue);
             ui.ResetStartEndTimeWhenMoveToBackTime(nowValue);
+            ui.RefreshSliderByNowTime(nowValue);//必须重绘刻度
 
             // The static event fires only when the time moves between two non-null values. It is
             // shared by every instance, so the control is passed as the sender.
