@@ -536,6 +536,7 @@ namespace Ui
             bool isOnline = false;
 
             // A device counts as online if any connection handle's IP list contains its IP.
+            lock (this._OnlineDeviceList)
             foreach (uint handle in this._OnlineDeviceList.Keys)
             {
                 if (this._OnlineDeviceList[handle].Contains(device.Dvr.IP))
