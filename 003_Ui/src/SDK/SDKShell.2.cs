@@ -675,7 +675,7 @@ namespace Ui.SDK
                         {
                             // Items are laid out back to back in the buffer, resultSize bytes
                             // apart.
-                            GPS_T_P2 gps = (GPS_T_P2)Marshal.PtrToStructure(new IntPtr(resultItemPointer.ToInt32() + resultSize * j), typeof(GPS_T_P2));
+                            GPS_T_P2 gps = (GPS_T_P2)Marshal.PtrToStructure(new IntPtr(resultItemPointer.ToInt64() + (long)resultSize * j), typeof(GPS_T_P2));
                             gpsList.Add(gps);
                         }
                         Marshal.FreeHGlobal(resultItemPointer);
