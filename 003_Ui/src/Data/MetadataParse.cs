@@ -57,7 +57,7 @@ namespace Ui.Data
         public static string FMT_AlarmInputTextName = "FMT_AlarmInputText";
         public static string DicCurrentGpsName = "DicCurrentGps";
 
-        private PropertyChangedEventHandler cc;
+        private PropertyChangedEventHandler _PropertyChanged;
         public event PropertyChangedEventHandler PropertyChanged
         {
             // Synchronized locks on this instance, so handlers can subscribe and unsubscribe from
@@ -65,12 +65,12 @@ namespace Ui.Data
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                cc += value;
+                _PropertyChanged += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                cc -= value;
+                _PropertyChanged -= value;
             }
         }
 
@@ -80,9 +80,9 @@ namespace Ui.Data
         /// </summary>
         protected void OnPropertyChanged(string name)
         {
-            if (cc != null)
+            if (_PropertyChanged != null)
             {
-                cc(this, new PropertyChangedEventArgs(name));
+                _PropertyChanged(this, new PropertyChangedEventArgs(name));
             }
         }
 

@@ -153,9 +153,9 @@ namespace Ui.SDK
                     {
                         string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                             "<#:2919> OpenDeviceSearchDiskmap() - SdkShellInitialSource()", ret);
-                        if (cs != null)
+                        if (_ErrorHandling != null)
                         {
-                            cs(debugMessage, new EventArgs());
+                            _ErrorHandling(debugMessage, new EventArgs());
                         }
 
                         // A source that reported not-initialized is not released.
@@ -170,16 +170,16 @@ namespace Ui.SDK
                 {
                     string debugMessage = string.Format("Exception Method: {0} ExMsg: {1}",
                         "<#:2934> OpenDeviceSearchDiskmap() - SdkShellInitialSource()", ex.Message);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
                 }
 
-                if (cs != null) { cs("OpenDeviceSearchDiskmap() - SdkShellOpenSource() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchDiskmap() - SdkShellOpenSource() start", new EventArgs()); }
                 AddCurrentOpenSource(device, openParam.dwModal, hPtr);
                 ret = SdkShellOpenSource(hPtr, ref openParam, ViewType.SEARCH, 0);
-                if (cs != null) { cs("OpenDeviceSearchDiskmap() - SdkShellOpenSource() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchDiskmap() - SdkShellOpenSource() end", new EventArgs()); }
                 if (ret < 0)
                 {
                     // In multi-file mode a child that fails to open is remembered so later merges
@@ -188,9 +188,9 @@ namespace Ui.SDK
 
                     string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                         "<#:2958> OpenDeviceSearchDiskmap() - SdkShellOpenSource()", ret);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
 
                     // The failure is reported once. Later failures find _IsDeviceSourceValid
@@ -199,18 +199,18 @@ namespace Ui.SDK
                     {
                         _IsDeviceSourceValid = false;
 
-                        if (cr != null)
+                        if (_OpenSourceResultStatus != null)
                         {
-                            cr(ret, new EventArgs());
+                            _OpenSourceResultStatus(ret, new EventArgs());
                         }
                     }
                     return diskmapList;
                 }
 
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
                     string debugMsg = "Open source to search diskmap, device type:" + device.Type + ", device key:" + device.Key;
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
                 dicDevicePtr[device.Key] = hPtr;
             }
@@ -224,10 +224,10 @@ namespace Ui.SDK
                 }
                 catch (Exception ex)
                 {
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
                         string errorMsg = "SdkShellArchiveSyslog() Exception:" + ex.Message;
-                        cs(errorMsg, new EventArgs());
+                        _ErrorHandling(errorMsg, new EventArgs());
                     }
                 }
 
@@ -236,17 +236,17 @@ namespace Ui.SDK
                 int beginTime = Share.ConvertToTimeStamp(startTime);
                 int finishTime = Share.ConvertToTimeStamp(endTime);
 
-                if (cs != null) { cs("OpenDeviceSearchDiskmap() - SdkShellSearchDiskmap() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchDiskmap() - SdkShellSearchDiskmap() start", new EventArgs()); }
                 ret = SdkShellSearchDiskmap(hPtr, beginTime, finishTime, dwScaleType);
-                if (cs != null) { cs("OpenDeviceSearchDiskmap() - SdkShellSearchDiskmap() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchDiskmap() - SdkShellSearchDiskmap() end", new EventArgs()); }
 
                 if (ret < 0)
                 {
                     string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                         "<#:3019> OpenDeviceSearchDiskmap() - SdkShellSearchDiskmap()", ret);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
                 }
 
@@ -254,9 +254,9 @@ namespace Ui.SDK
                 // returned, so callers must not treat empty as no recordings.
                 if (ret == (int)SdkError.ERROR_SDK_DISKMAP_NO_CHANGED)
                 {
-                    if (cr != null)
+                    if (_OpenSourceResultStatus != null)
                     {
-                        cr(ret, new EventArgs());
+                        _OpenSourceResultStatus(ret, new EventArgs());
                     }
                     return diskmapList;
                 }
@@ -302,10 +302,10 @@ namespace Ui.SDK
             }
             else
             {
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
                     string debugErrorMsg = "<#:3109> OpenDeviceSearchDiskmap failed";
-                    cs(debugErrorMsg, new EventArgs());
+                    _ErrorHandling(debugErrorMsg, new EventArgs());
                 }
             }
             return diskmapList; 
@@ -500,13 +500,13 @@ namespace Ui.SDK
             {
                 string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                 "<#:3288> StopDeviceSearchDiskmap() - SdkShellStopSearchDiskmap()", ret);
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
-                    cs(debugMessage, new EventArgs());
+                    _ErrorHandling(debugMessage, new EventArgs());
                 }
             }
             
-            if (cs != null) { cs("Cancel searching diskmap source, device type:" + device.Type, new EventArgs()); }
+            if (_ErrorHandling != null) { _ErrorHandling("Cancel searching diskmap source, device type:" + device.Type, new EventArgs()); }
             
             // The read loop in OpenDeviceSearchDiskmap checks this list between items and removes
             // the entry.
@@ -547,7 +547,7 @@ namespace Ui.SDK
                     _DicSearchDevicePtr.Remove(device.Type);
                 }
             }
-            if (cs != null) { cs("Close searching diskmap source, device type:" + device.Type, new EventArgs()); }
+            if (_ErrorHandling != null) { _ErrorHandling("Close searching diskmap source, device type:" + device.Type, new EventArgs()); }
             
             return true;
         }
@@ -606,23 +606,23 @@ namespace Ui.SDK
                 {
                     string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                         "<#:3404> OpenDeviceSearchGps() - SdkShellInitialSource()", ret);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
                 }
 
-                if (cs != null) { cs("OpenDeviceSearchGps() - SdkShellOpenSource() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchGps() - SdkShellOpenSource() start", new EventArgs()); }
                 AddCurrentOpenSource(device, openParam.dwModal, hPtr);
                 ret = SdkShellOpenSource(hPtr, ref openParam, ViewType.SEARCH, 0);
-                if (cs != null) { cs("OpenDeviceSearchGps() - SdkShellOpenSource() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchGps() - SdkShellOpenSource() end", new EventArgs()); }
                 if (ret < 0)
                 {
                     string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                         "<#:3429> OpenDeviceSearchGps() - SdkShellOpenSource()", ret);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
                     return gpsList;
                 }
@@ -639,9 +639,9 @@ namespace Ui.SDK
                 {
                     string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                         "<#:3463> OpenDeviceSearchGps() - SdkShellSearchGps()", ret);
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(debugMessage, new EventArgs());
+                        _ErrorHandling(debugMessage, new EventArgs());
                     }
                 }
 
@@ -717,9 +717,9 @@ namespace Ui.SDK
             {
                 string debugMessage = string.Format("Return Failed Method: {0} Return: {1}",
                    "<#:3567> StopDeviceSearchGps() - SdkShellStopSearchDiskmap()", ret);
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
-                    cs(debugMessage, new EventArgs());
+                    _ErrorHandling(debugMessage, new EventArgs());
                 }
             }
             // Queued so the chunk loop in OpenDeviceSearchGps stops at its next check.
@@ -759,7 +759,7 @@ namespace Ui.SDK
                 }
                 CloseShellSource(hPtr, GetDeviceModal(device));
             }
-            if (cs != null) { cs("Close searching gps source at: " + DateTime.Now + ", device type:" + device.Type, new EventArgs()); }
+            if (_ErrorHandling != null) { _ErrorHandling("Close searching gps source at: " + DateTime.Now + ", device type:" + device.Type, new EventArgs()); }
 
             return true;
         }

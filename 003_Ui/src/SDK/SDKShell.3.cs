@@ -85,15 +85,15 @@ namespace Ui.SDK
                 InitShell();
 
                 OPEN_DEVICE_PARAM_T stOpenParam = CreateDeviceParam(device);
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellInitialSource() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellInitialSource() start", new EventArgs()); }
 
                 resultCode = SDKShell.SdkShellInitialSource(ref hDevice, device.Type, stOpenParam.dwModal, 0);
 
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellInitialSource() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellInitialSource() end", new EventArgs()); }
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:3691> OpenDeviceSearchEvent() - SdkShellInitialSource()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
 
                     // -3 : 檔案格式不對、錯誤的檔名
                     if (resultCode != -3)
@@ -105,7 +105,7 @@ namespace Ui.SDK
                 }
 
                 
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellOpenSource() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellOpenSource() start", new EventArgs()); }
 
                 #region 記錄 OpenSource Modal
                 
@@ -115,7 +115,7 @@ namespace Ui.SDK
                 #endregion 記錄 OpenSource Modal
 
                 resultCode = SDKShell.SdkShellOpenSource(hDevice, ref stOpenParam, ViewType.SEARCH, 0);
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellOpenSource() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellOpenSource() end", new EventArgs()); }
 
                 if (resultCode < 0)
                 {
@@ -124,23 +124,23 @@ namespace Ui.SDK
                     #endregion 升級檔案開啟失敗
 
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:3730> OpenDeviceSearchEvent() - SdkShellOpenSource()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
 
                     // For a non-multi-file source, only the first open failure raises code 49 to
                     // cr. The _IsDeviceSourceValid flag stops repeated reports.
                     if (_IsDeviceSourceValid && _IsMultiFileSource == false)
                     {
                         _IsDeviceSourceValid = false;
-                        if (cr != null) { cr(49, new EventArgs()); }
+                        if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(49, new EventArgs()); }
                     }
 
                     return eventList;
                 }
 
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
                     string cbMsg = string.Format("Open source to search event, device type:{0}, device key:{1}", device.Type, device.Key);
-                    cs(cbMsg, new EventArgs());
+                    _ErrorHandling(cbMsg, new EventArgs());
                 }
                 dicSearchDeviceInfo[device.Key] = hDevice;
             }
@@ -160,14 +160,14 @@ namespace Ui.SDK
                 // SEARCH_SEGMENT count as meta searches and get the relaxed time filter below.
                 bool isMetaOrSegment = eventMask >= SEARCH_META_GPS && eventMask < SEARCH_SEGMENT;
 
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellSearchEventList() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellSearchEventList() start", new EventArgs()); }
                 resultCode = SDKShell.SdkShellSearchEventList(hDevice, 0xFFFF, startSeconds, endSeconds, eventMask, meta_search, 0);
-                if (cs != null) { cs("OpenDeviceSearchEvent() - SdkShellSearchEventList() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("OpenDeviceSearchEvent() - SdkShellSearchEventList() end", new EventArgs()); }
 
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:3790> OpenDeviceSearchEvent() - SdkShellSearchEventList()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
 
                     return eventList;
                 }
@@ -222,11 +222,11 @@ namespace Ui.SDK
                                 {
                                     string infoMsg = string.Format("*** Search Error No:{0} Frag:{1} Type:{2} ST:{3} ET:{4} ext:{5} pre:{6} EventID:{7}", i + 1, item.uiFragID, Enum.Parse(typeof(EventType), item.uiEventType.ToString()), Share.ConvertToDateTime(item.nStartTime), Share.ConvertToDateTime(item.nEndTime), item.uiExt, item.nPreAlarm, item.uiEventID);
 
-                                    if (cs != null) { cs(infoMsg, new EventArgs()); }
+                                    if (_ErrorHandling != null) { _ErrorHandling(infoMsg, new EventArgs()); }
                                 }
                                 catch (Exception ex)
                                 {
-                                    if (cs != null) { cs("<#3932>" + ex.Message, new EventArgs()); }
+                                    if (_ErrorHandling != null) { _ErrorHandling("<#3932>" + ex.Message, new EventArgs()); }
                                 }
                             }
                             else { eventList.Add(item); }
@@ -297,19 +297,19 @@ namespace Ui.SDK
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:3905> StopDeviceSearchEvent() - SdkShellStopSearchEvent()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
                 }
             }
             catch (Exception ex)
             {
                 string cbMsg = string.Format("Exception Method: {0} ExMsg: {1}", "<#:3913> StopDeviceSearchEvent() - SdkShellStopSearchEvent()", ex.Message);
-                if (cs != null) { cs(cbMsg, new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
             }
 
-            if (cs != null)
+            if (_ErrorHandling != null)
             {
                 string cbMsg = string.Format("Cancel searching event source, device type:{0}", device.Type);
-                cs(cbMsg, new EventArgs());
+                _ErrorHandling(cbMsg, new EventArgs());
             }
 
             // The handle is queued even if SdkShellStopSearchEvent failed or threw, so the managed
@@ -347,7 +347,7 @@ namespace Ui.SDK
             }
             #endregion
 
-            cs?.Invoke(string.Format("Close searching event source, device type:{0}", device.Type), new EventArgs());
+            _ErrorHandling?.Invoke(string.Format("Close searching event source, device type:{0}", device.Type), new EventArgs());
 
             return true;
         }
@@ -522,38 +522,38 @@ namespace Ui.SDK
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4109> OpenDeviceView() - SdkShellInitialSource()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
-                    if (cr != null) { cr(resultCode, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
+                    if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(resultCode, new EventArgs()); }
 
                     // resultCode is negative at this point, so this always returns false after
                     // reporting the code to cr. The same holds for the later early returns.
                     return resultCode >= 0;
                 }
-                if (cs != null) { cs("SdkShellOpenSource() start", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("SdkShellOpenSource() start", new EventArgs()); }
 
                 #region 記錄 OpenSource Modal
                 AddCurrentOpenSource(device, stOpenParam.dwModal, hDevice);
                 #endregion 記錄 OpenSource Modal
 
                 resultCode = SDKShell.SdkShellOpenSource(hDevice, ref stOpenParam, dwViewMode, lParameter1);
-                if (cs != null) { cs("SdkShellOpenSource() end", new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("SdkShellOpenSource() end", new EventArgs()); }
 
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4134> OpenDeviceView() - SdkShellOpenSource()", resultCode);
 
-                    if (cs != null)
+                    if (_ErrorHandling != null)
                     {
-                        cs(cbMsg, new EventArgs());
+                        _ErrorHandling(cbMsg, new EventArgs());
                     }
-                    if (cr != null) { cr(resultCode, new EventArgs()); }
+                    if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(resultCode, new EventArgs()); }
                     return resultCode >= 0;
                 }
 
-                if (cs != null)
+                if (_ErrorHandling != null)
                 {
                     string cbMsg = string.Format("Open source to {0} {1}, device type:{2}", dwViewMode, (dwViewMode == ViewType.PLAY_VIEW) ? ", time parameter:" + Share.MinDt.AddSeconds(lParameter1) : string.Empty, device.Type);
-                    cs(cbMsg, new EventArgs());
+                    _ErrorHandling(cbMsg, new EventArgs());
                 }
 
                 dicDeviceInfo[device.Key] = hDevice;//更換存byte(整數)
@@ -568,10 +568,10 @@ namespace Ui.SDK
                     if (!_DicViewDeviceCHRenderPtr.ContainsKey(device.Type) || !_DicViewDeviceCHRenderPtr[device.Type].ContainsKey(dwViewMode) || !_DicViewDeviceCHRenderPtr[device.Type][dwViewMode].ContainsKey(device.Key) || _DicViewDeviceCHRenderPtr[device.Type][dwViewMode][device.Key].Count <= 0)
                     {
                         PlayTimeControl(device, ViewType.PLAY_VIEW, PlayTimeMode.SEEK_AND_PLAY, lParameter1, _FragId, false);
-                        if (cs != null)
+                        if (_ErrorHandling != null)
                         {
                             string cbMsg = string.Format("Open source to {0} at: {1}, time parameter:{2}, device type:{3}", dwViewMode, DateTime.Now, Share.ConvertToDateTime(lParameter1), device.Type);
-                            cs(cbMsg, new EventArgs());
+                            _ErrorHandling(cbMsg, new EventArgs());
                         }
                     }
                 }
@@ -628,8 +628,8 @@ namespace Ui.SDK
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4213> OpenDeviceView() - SdkShellCreateVideoWindow()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
-                    if (cr != null) { cr(resultCode, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
+                    if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(resultCode, new EventArgs()); }
                     return resultCode >= 0;
                 }
             }
@@ -688,8 +688,8 @@ namespace Ui.SDK
                 if (resultCode < 0)
                 {
                     string cbMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4233> OpenDeviceView() - SdkShellSetVideoSmooth()", resultCode);
-                    if (cs != null) { cs(cbMsg, new EventArgs()); }
-                    if (cr != null) { cr(resultCode, new EventArgs()); }
+                    if (_ErrorHandling != null) { _ErrorHandling(cbMsg, new EventArgs()); }
+                    if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(resultCode, new EventArgs()); }
                     return resultCode >= 0;
                 }
             }

@@ -62,18 +62,18 @@ namespace Ui.SDK
                     if (ret < 0)
                     {
                         string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4400> CloseDeviceView() - SdkShellRemoveVideoWindow()", ret);
-                        if (null != cs)
+                        if (null != _ErrorHandling)
                         {
-                            cs(debugMsg, new EventArgs());
+                            _ErrorHandling(debugMsg, new EventArgs());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     string debugMsg = string.Format("Exception Method: {0} ExMsg: {1}", "<#:4408> CloseDeviceView() - SdkShellRemoveVideoWindow()", ex.Message);
-                    if (null != cs)
+                    if (null != _ErrorHandling)
                     {
-                        cs(debugMsg, new EventArgs());
+                        _ErrorHandling(debugMsg, new EventArgs());
                     }
                 }
 
@@ -162,28 +162,28 @@ namespace Ui.SDK
                                 }
                             }
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellCloseSource() start";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             // The source is closed before it is released. Both results are only
                             // logged, and only the release result decides the return value.
                             ret = SdkShellCloseSource(hDevice, GetDeviceModal(device));
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellCloseSource() end";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             if (ret < 0)
                             {
                                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4487> CloseDeviceView() - SdkShellCloseSource()", ret);
-                                if (null != cs)
+                                if (null != _ErrorHandling)
                                 {
-                                    cs(debugMsg, new EventArgs());
+                                    _ErrorHandling(debugMsg, new EventArgs());
                                 }
                             }
 
@@ -234,25 +234,25 @@ namespace Ui.SDK
                                 if (ret < 0)
                                 {
                                     string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4537> CloseDeviceView() - SdkShellReleaseSource()", ret);
-                                    if (null != cs)
+                                    if (null != _ErrorHandling)
                                     {
-                                        cs(debugMsg, new EventArgs());
+                                        _ErrorHandling(debugMsg, new EventArgs());
                                     }
                                 }
                             }
                             catch (Exception ex)
                             {
                                 string debugMsg = string.Format("Exception Method: {0} ExMsg: {1}", "<#:4545> CloseDeviceView() - SdkShellReleaseSource()", ex.Message);
-                                if (null != cs)
+                                if (null != _ErrorHandling)
                                 {
-                                    cs(debugMsg, new EventArgs());
+                                    _ErrorHandling(debugMsg, new EventArgs());
                                 }
                             }
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "Close " + dwViewMode + " source, device type:" + device.Type;
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             // True only when the release returned zero or more. A failed close
@@ -270,26 +270,26 @@ namespace Ui.SDK
                         {
                             IntPtr hDevice = _DicSharedDevicePtr[device.Type][device.Key];
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellCloseSource() start";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             ret = SdkShellCloseSource(hDevice, GetDeviceModal(device));
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellCloseSource() end";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             if (ret < 0)
                             {
                                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4585> CloseDeviceView() - SdkShellCloseSource()", ret);
-                                if (null != cs)
+                                if (null != _ErrorHandling)
                                 {
-                                    cs(debugMsg, new EventArgs());
+                                    _ErrorHandling(debugMsg, new EventArgs());
                                 }
                             }
 
@@ -341,10 +341,10 @@ namespace Ui.SDK
 
                             _DicCurrentDevicePtr.Clear();
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellReleaseSource() start";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             // On this path the release is not wrapped in try/catch, so an
@@ -352,24 +352,24 @@ namespace Ui.SDK
                             // above has already been removed by then.
                             ret = SdkShellReleaseSource(hDevice);
 
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "CloseDeviceView() - SdkShellReleaseSource() end";
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             if (ret < 0)
                             {
                                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4651> CloseDeviceView() - SdkShellReleaseSource()", ret);
-                                if (null != cs)
+                                if (null != _ErrorHandling)
                                 {
-                                    cs(debugMsg, new EventArgs());
+                                    _ErrorHandling(debugMsg, new EventArgs());
                                 }
                             }
-                            if (null != cs)
+                            if (null != _ErrorHandling)
                             {
                                 string debugMsg = "Close " + dwViewMode + " source, device type:" + device.Type;
-                                cs(debugMsg, new EventArgs());
+                                _ErrorHandling(debugMsg, new EventArgs());
                             }
 
                             return (0 <= ret);
@@ -549,34 +549,34 @@ namespace Ui.SDK
 
             Int32 ret = Int32.MinValue;
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "ViewInfoControl() - SdkShellSetStreamInfo() start";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             // The fourth argument is always 1 here.
             ret = SdkShellSetStreamInfo(hDevice, dwVideoMap, dwAudioMap, 1, dwMetaMap, (uint)dwStreamCtrl, speed);
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "ViewInfoControl() - SdkShellSetStreamInfo() end";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             if (ret < 0)
             {
                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4808> SdkShellSetStreamInfo()", ret);
-                if (null != cs)
+                if (null != _ErrorHandling)
                 {
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
             }
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "Set SdkShellSetStreamInfo" + dwViewMode + " source view info, device type:" + device.Type + ", viewType:" + dwStreamCtrl + ", AV map:" + dwVideoMap + ", speed:" + speed;
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             return (0 <= ret);
@@ -606,33 +606,33 @@ namespace Ui.SDK
 
             Int32 ret = Int32.MinValue;
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "UpdateMultiFileCurrentDaySource() - SdkShellUpdateVehicleSource() start";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             ret = SdkShellUpdateVehicleSource(hDevice, stOpenMultiFileParamArray.Length, stOpenMultiFileParamArray);
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "UpdateMultiFileCurrentDaySource() - SdkShellUpdateVehicleSource() end";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             if (ret < 0)
             {
                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:4869> UpdateMultiFileCurrentDaySource() - SdkShellUpdateVehicleSource()", ret);
-                if (null != cs)
+                if (null != _ErrorHandling)
                 {
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
             }
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "Update multiFile source list, current day:" + day.Date;
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             return (0 <= ret);
@@ -810,16 +810,16 @@ namespace Ui.SDK
                 if (ret < 0)
                 {
                     string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:5006> SdkShellSetStreamInfo()", ret);
-                    if (null != cs)
+                    if (null != _ErrorHandling)
                     {
-                        cs(debugMsg, new EventArgs());
+                        _ErrorHandling(debugMsg, new EventArgs());
                     }
                 }
 
-                if (null != cs)
+                if (null != _ErrorHandling)
                 {
                     string debugMsg = "Reset SdkShellSetStreamInfo" + dwViewMode + " source view info, device type:" + device.Type + ", viewType:" + dwStreamCtrl + ", AV map:" + dwAVMap + ", speed:" + speed;
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
 
                 return (0 <= ret);
@@ -912,10 +912,10 @@ namespace Ui.SDK
 
             Int32 ret = Int32.MinValue;
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "PlayTimeControl() - SdkShellSetPlayTime() start";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             // The fragment id is kept and the graph is flagged to redraw before the seek, so
@@ -935,27 +935,27 @@ namespace Ui.SDK
                 ret = SdkShellSetPlayTime(hDevice, (uint)dwPlayMode, playTime, uiFragID);
             }
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "PlayTimeControl() - SdkShellSetPlayTime() end";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             if (ret < 0)
             {
                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:5063> SdkShellSetPlayTime()", ret);
-                if (null != cs)
+                if (null != _ErrorHandling)
                 {
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
             }
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 // playTime is logged as a date through Share.ConvertToDateTime.
                 string debugMsg = "Change source Play time " + ", time parameter:" + Share.ConvertToDateTime(playTime)
                     + ", Play mode:" + dwPlayMode + ", device type:" + device.Type;
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             return (0 <= ret);
@@ -984,28 +984,28 @@ namespace Ui.SDK
 
             Int32 ret = Int32.MinValue;
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "PlayAudioControl() - SdkShellSetAudioCH() start";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             // The same source handle is passed for both sides, so left and right choose channels
             // of one device.
             ret = SdkShellSetAudioCH(hDevice, leftCH, hDevice, rightCH);
 
-            if (null != cs)
+            if (null != _ErrorHandling)
             {
                 string debugMsg = "PlayAudioControl() - SdkShellSetAudioCH() end";
-                cs(debugMsg, new EventArgs());
+                _ErrorHandling(debugMsg, new EventArgs());
             }
 
             if (ret < 0)
             {
                 string debugMsg = string.Format("Return Failed Method: {0} Return: {1}", "<#:5116> SdkShellSetAudioCH()", ret);
-                if (null != cs)
+                if (null != _ErrorHandling)
                 {
-                    cs(debugMsg, new EventArgs());
+                    _ErrorHandling(debugMsg, new EventArgs());
                 }
             }
 

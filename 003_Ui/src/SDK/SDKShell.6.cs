@@ -47,58 +47,58 @@ namespace Ui.SDK
             public event EventHandler VideoTimeJumped
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { cw += value; }
+                add { _VideoTimeJumped += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { cw -= value; }
+                remove { _VideoTimeJumped -= value; }
             }
             public event EventHandler HddReadSectorError
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { cx += value; }
+                add { _HddReadSectorError += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { cx -= value; }
+                remove { _HddReadSectorError -= value; }
             }
             public event EventHandler DvrDisconnectEvent
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { cy += value; }
+                add { _DvrDisconnectEvent += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { cy -= value; }
+                remove { _DvrDisconnectEvent -= value; }
             }
             public event PlaybackErrorHandler PlayBackError
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { cz += value; }
+                add { _PlayBackError += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { cz -= value; }
+                remove { _PlayBackError -= value; }
             }
             public event BufferEventHandler BufferStatusEvent
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { da += value; }
+                add { _BufferStatusEvent += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { da -= value; }
+                remove { _BufferStatusEvent -= value; }
             }
             public event DecodedEventHandler DecodedStatusChanged
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { db += value; }
+                add { _DecodedStatusChanged += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { db -= value; }
+                remove { _DecodedStatusChanged -= value; }
             }
             public event MultiFileEventHandler MultiFileSourceUpdated
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { dc += value; }
+                add { _MultiFileSourceUpdated += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { dc -= value; }
+                remove { _MultiFileSourceUpdated -= value; }
             }
             public event PropertyChangedEventHandler VideoTimePropertyChanged
             {
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                add { dd += value; }
+                add { _VideoTimePropertyChanged += value; }
                 [MethodImpl(MethodImplOptions.Synchronized)]
-                remove { dd -= value; }
+                remove { _VideoTimePropertyChanged -= value; }
             }
 
             internal int StatusCallbackMethod(CallbackClass hInstance, IntPtr hDevice, int iType, ref IntPtr pData)
@@ -143,34 +143,34 @@ namespace Ui.SDK
                     iType == 256)
                 {
                     VideoTime = date;
-                    if (dd != null)
+                    if (_VideoTimePropertyChanged != null)
                     {
-                        dd(this, new PropertyChangedEventArgs(VideoTimeName));
+                        _VideoTimePropertyChanged(this, new PropertyChangedEventArgs(VideoTimeName));
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
                     iType == 257)
                 {
                     //not raise propertychanged event, raise video time jumped event
-                    if (cw != null)
+                    if (_VideoTimeJumped != null)
                     {
-                        cw(this, new EventArgs());
+                        _VideoTimeJumped(this, new EventArgs());
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
                     (iType == 144 || iType == 145))
                 {
-                    if (dc != null)
+                    if (_MultiFileSourceUpdated != null)
                     {
                         // True for 145, false for 144.
-                        dc(this, new StatusEventArgs(iType == 145));
+                        _MultiFileSourceUpdated(this, new StatusEventArgs(iType == 145));
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
                     (iType == 128 ||
                     iType == 129))
                 {
-                    if (db!=null)
+                    if (_DecodedStatusChanged!=null)
                     {
                         Speed speed = Speed.SPEED_0X;
                         if (iType == 128)
@@ -182,7 +182,7 @@ namespace Ui.SDK
                         }
                         // 128 means decoded with a speed; 129 means not decoded and reports
                         // SPEED_0X.
-                        db(this, new StatusEventArgs(iType == 128, speed));
+                        _DecodedStatusChanged(this, new StatusEventArgs(iType == 128, speed));
                     }
                 }
                 #endregion
@@ -201,9 +201,9 @@ namespace Ui.SDK
                     }
 
                     //raise event
-                    if (da != null)
+                    if (_BufferStatusEvent != null)
                     {
-                        da(this, new BufferEventArgs(BufferStatusType.BUFFER_START));
+                        _BufferStatusEvent(this, new BufferEventArgs(BufferStatusType.BUFFER_START));
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
@@ -222,31 +222,31 @@ namespace Ui.SDK
                     iType == 517)
                 {
                     //raise event
-                    if (da != null)
+                    if (_BufferStatusEvent != null)
                     {
-                        da(this, new BufferEventArgs(BufferStatusType.BUFFER_PAUSE));
+                        _BufferStatusEvent(this, new BufferEventArgs(BufferStatusType.BUFFER_PAUSE));
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
                     iType == 518)
                 {
                     //raise event
-                    if (da != null)
+                    if (_BufferStatusEvent != null)
                     {
-                        da(this, new BufferEventArgs(BufferStatusType.BUFFER_RESTART));
+                        _BufferStatusEvent(this, new BufferEventArgs(BufferStatusType.BUFFER_RESTART));
                     }
                 }
                 else if (_DeviceHandle == hDevice && _CallbackType == CallbackType.STATUS_VIDEO_TIME &&
                     iType == 519)
                 {
-                    if (da != null)
+                    if (_BufferStatusEvent != null)
                     {
                         string progress = pData.ToString();
                         int percent;
                         // A parse failure leaves percent at 0, which is still reported as
                         // progress.
                         int.TryParse(progress, out percent);
-                        da(this, new BufferEventArgs(BufferStatusType.BUFFER_PROGRESS, percent));
+                        _BufferStatusEvent(this, new BufferEventArgs(BufferStatusType.BUFFER_PROGRESS, percent));
                     }
                 }
                 #endregion
@@ -406,7 +406,7 @@ namespace Ui.SDK
                             }
                             break;
                         case 516:
-                            if (cz != null)
+                            if (_PlayBackError != null)
                             {
                                 // For this status, pData is an integer value, not a pointer to
                                 // memory.
@@ -415,12 +415,12 @@ namespace Ui.SDK
                                 {
                                     // Only code 256 is converted to a typed PlaybackErrorType. Its
                                     // numeric text must be a defined member name or value.
-                                    cz(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs((PlaybackErrorType)Enum.Parse(typeof(PlaybackErrorType), pData.ToString())));
+                                    _PlayBackError(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs((PlaybackErrorType)Enum.Parse(typeof(PlaybackErrorType), pData.ToString())));
                                 }
                                 else
                                 {
                                     StatusText = "ERROR";
-                                    cz(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs());
+                                    _PlayBackError(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs());
                                 }
                             }
                             break;
@@ -440,9 +440,9 @@ namespace Ui.SDK
                             {
                                 AsyncInvokeCallback.BeginInvoke(null, null, null);
                             }
-                            if (cx != null)
+                            if (_HddReadSectorError != null)
                             {
-                                cx(this, new EventArgs());
+                                _HddReadSectorError(this, new EventArgs());
                             }
                             break;
                         case 66:
@@ -478,9 +478,9 @@ namespace Ui.SDK
                         switch (iTypeEx)
                         {
                             case 768:
-                                if (cy!=null)
+                                if (_DvrDisconnectEvent!=null)
                                 {
-                                    cy(StatusCallbackType.STATUS_LIVE_DISCONNECT, new EventArgs());
+                                    _DvrDisconnectEvent(StatusCallbackType.STATUS_LIVE_DISCONNECT, new EventArgs());
 
                                     if (DebugLogEvent != null)
                                     {
@@ -489,9 +489,9 @@ namespace Ui.SDK
                                 }
                                 break;
                             case 769:
-                                if (cy != null)
+                                if (_DvrDisconnectEvent != null)
                                 {
-                                    cy(StatusCallbackType.STATUS_PLAYBACK_DISCONNECT, new EventArgs());
+                                    _DvrDisconnectEvent(StatusCallbackType.STATUS_PLAYBACK_DISCONNECT, new EventArgs());
 
                                     if (DebugLogEvent != null)
                                     {
@@ -500,16 +500,16 @@ namespace Ui.SDK
                                 }
                                 break;
                             case 516:
-                                if (cz!=null)
+                                if (_PlayBackError!=null)
                                 {
                                     int iPlayBackError = (int)(IntPtr)pData;
                                     if (iPlayBackError == 256)
                                     {
-                                        cz(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs((PlaybackErrorType)Enum.Parse(typeof(PlaybackErrorType), pData.ToString())));
+                                        _PlayBackError(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs((PlaybackErrorType)Enum.Parse(typeof(PlaybackErrorType), pData.ToString())));
                                     }
                                     else
                                     {
-                                        cz(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs());
+                                        _PlayBackError(StatusCallbackType.STATUS_PLAYBACK_ERROR, new PlaybackErrorArgs());
                                     }
                                 }
                                 break;

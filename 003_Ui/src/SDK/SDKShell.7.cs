@@ -633,9 +633,9 @@ namespace Ui.SDK
                     {
                         // Any decoding failure is reported through the status callback instead of
                         // thrown back into the native callback thread.
-                        if (SDKShell.cs != null)
+                        if (SDKShell._ErrorHandling != null)
                         {
-                            SDKShell.cs(string.Concat("MetaCallback Exception: ", ex.Message), new EventArgs());
+                            SDKShell._ErrorHandling(string.Concat("MetaCallback Exception: ", ex.Message), new EventArgs());
                         }
                     }
                 }

@@ -19,24 +19,24 @@ namespace Ui.SDK
         /// Backing field of OpenSourceResultStatus: raised with a failing SDK result code (or a
         /// ResultType) as sender when a source cannot be opened or searched.
         /// </summary>
-        private static EventHandler cr;
+        private static EventHandler _OpenSourceResultStatus;
 
         /// <summary>
         /// Backing field of ErrorHandling: raised with a log message (string) or a
         /// StatusCallbackType as sender.
         /// </summary>
-        private static EventHandler cs;
+        private static EventHandler _ErrorHandling;
 
         public static event EventHandler OpenSourceResultStatus
         {
-            add { cr += value; }
-            remove { cr -= value; }
+            add { _OpenSourceResultStatus += value; }
+            remove { _OpenSourceResultStatus -= value; }
         }
 
         public static event EventHandler ErrorHandling
         {
-            add { cs += value; }
-            remove { cs -= value; }
+            add { _ErrorHandling += value; }
+            remove { _ErrorHandling -= value; }
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Ui.SDK
         /// </summary>
         private static EventHandler ShellMessage
         {
-            get { return cs; }
+            get { return _ErrorHandling; }
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Ui.SDK
         /// </summary>
         private static EventHandler ShellSourceInvalid
         {
-            get { return cr; }
+            get { return _OpenSourceResultStatus; }
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Ui.SDK
         /// </summary>
         private static EventHandler DebugLogEvent
         {
-            get { return cs; }
+            get { return _ErrorHandling; }
         }
 
         #endregion Events
@@ -140,7 +140,7 @@ namespace Ui.SDK
                     int result = SdkShellInitialSource(ref hDevice, sourceType, GetDeviceModal(device), 0);
                     if (result < 0)
                     {
-                        if (cs != null) { cs(string.Format("Return Failed Method: {0} Return: {1}", "GetDeviceInfo() - SdkShellInitialSource()", result), new EventArgs()); }
+                        if (_ErrorHandling != null) { _ErrorHandling(string.Format("Return Failed Method: {0} Return: {1}", "GetDeviceInfo() - SdkShellInitialSource()", result), new EventArgs()); }
                         return false;
                     }
 
@@ -157,11 +157,11 @@ namespace Ui.SDK
 
                     if (result < 0)
                     {
-                        if (cs != null) { cs(string.Format("Return Failed Method: {0} Return: {1}", "GetDeviceInfo() - SdkShellOpenSource()", result), new EventArgs()); }
+                        if (_ErrorHandling != null) { _ErrorHandling(string.Format("Return Failed Method: {0} Return: {1}", "GetDeviceInfo() - SdkShellOpenSource()", result), new EventArgs()); }
                         if (_IsDeviceSourceValid)
                         {
                             _IsDeviceSourceValid = false;
-                            if (cr != null) { cr(result, new EventArgs()); }
+                            if (_OpenSourceResultStatus != null) { _OpenSourceResultStatus(result, new EventArgs()); }
                         }
                         return false;
                     }
@@ -214,7 +214,7 @@ namespace Ui.SDK
             }
             catch (Exception ex)
             {
-                if (cs != null) { cs("GetDeviceInfo() Exception: " + ex.Message, new EventArgs()); }
+                if (_ErrorHandling != null) { _ErrorHandling("GetDeviceInfo() Exception: " + ex.Message, new EventArgs()); }
                 return false;
             }
         }
@@ -282,9 +282,9 @@ namespace Ui.SDK
             InitShell();
             InvokeCallback(IntPtr.Zero, CallbackType.STATUS_SCANN_HDD);
             int result = SdkShellScanHDD(ModalType.LUKE_HDD);
-            if (result < 0 && cs != null)
+            if (result < 0 && _ErrorHandling != null)
             {
-                cs(string.Format("Return Failed Method: {0} Return: {1}", "ScanHddDevice() - SdkShellScanHDD()", result), new EventArgs());
+                _ErrorHandling(string.Format("Return Failed Method: {0} Return: {1}", "ScanHddDevice() - SdkShellScanHDD()", result), new EventArgs());
             }
         }
 
@@ -315,14 +315,14 @@ namespace Ui.SDK
             #region Event Fields
 
             // Backing fields of the events declared in SDKShell.6.
-            private EventHandler cw;
-            private EventHandler cx;
-            private EventHandler cy;
-            private PlaybackErrorHandler cz;
-            private BufferEventHandler da;
-            private DecodedEventHandler db;
-            private MultiFileEventHandler dc;
-            private PropertyChangedEventHandler dd;
+            private EventHandler _VideoTimeJumped;
+            private EventHandler _HddReadSectorError;
+            private EventHandler _DvrDisconnectEvent;
+            private PlaybackErrorHandler _PlayBackError;
+            private BufferEventHandler _BufferStatusEvent;
+            private DecodedEventHandler _DecodedStatusChanged;
+            private MultiFileEventHandler _MultiFileSourceUpdated;
+            private PropertyChangedEventHandler _VideoTimePropertyChanged;
 
             #endregion Event Fields
         }
