@@ -346,7 +346,7 @@ namespace Ui.SDK
                 _IsStopMultiFilePreviousSearchDiskmap = true;
                 while (_IsStartMultiFileSearchDiskmap)
                 {
-                    Thread.Sleep(MAX_PROGRESS);
+                    Thread.Sleep(100);
                 }
             }
 

@@ -1016,13 +1016,13 @@ namespace Ui.SDK
         {
             if (isMute)
             {
-                // Mute is sent as -1 for both sides. Unmute restores both to MAX_PROGRESS, not to
-                // any earlier level.
+                // Mute is sent as -1 for both sides. Unmute restores both to 100, not to any
+                // earlier level.
                 SdkShellSetAudioVolume(-1, -1);
             }
             else
             {
-                SdkShellSetAudioVolume(MAX_PROGRESS, MAX_PROGRESS);
+                SdkShellSetAudioVolume(100, 100);
             }
         }
 

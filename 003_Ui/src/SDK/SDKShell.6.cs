@@ -367,7 +367,7 @@ namespace Ui.SDK
                 }
                 else if (_ExtHandle == hDevice &&
                     (_ExtCallbackType == CallbackType.STATUS_DISKMAP && iType == 34 ||
-                    _ExtCallbackType == CallbackType.STATUS_GPS && iType == MAX_CH ||
+                    _ExtCallbackType == CallbackType.STATUS_GPS && iType == 50 ||
                     _ExtCallbackType == CallbackType.STATUS_EVENT && iType == 18 ||
                     _ExtCallbackType == CallbackType.STATUS_ARCHIVE && iType == 68) ||
                     iType == 82)

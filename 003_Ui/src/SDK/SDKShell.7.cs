@@ -69,10 +69,10 @@ namespace Ui.SDK
                                 tempRange.InitialMetadataRange();
 
                                 // The initial window runs from 60 minutes before the play position
-                                // to METADATA_GPS_UNIT minutes after; scrolling back or forward
+                                // to 60 minutes after; scrolling back or forward
                                 // loads the 30-minute slice between 31 and 61 minutes away.
                                 startTime = nowTime.AddMinutes(-60);
-                                endTime = nowTime.AddMinutes(METADATA_GPS_UNIT);
+                                endTime = nowTime.AddMinutes(60);
                             }
                             else if (isResetPrevious)
                             {
@@ -516,7 +516,7 @@ namespace Ui.SDK
                         temp.FMT_SystemVolt = string.Format("{0:F} V", sys_volt);
 
                         // Working Temperature
-                        string sys_temp_string = string.Format("{0}.{1:D2}", metadata.sys_temp & ALARM_MAP, metadata.sys_temp_fract * MAX_PROGRESS / 4);
+                        string sys_temp_string = string.Format("{0}.{1:D2}", metadata.sys_temp & 0x7F, metadata.sys_temp_fract * 25);
                         if ((metadata.sys_temp & 128) > 0)
                         {
                             temp.FMT_SystemTemp = string.Format("-{0}° C", sys_temp_string);
@@ -527,7 +527,7 @@ namespace Ui.SDK
                         }
 
                         // HDD Temperature
-                        string hdd_temp_string = string.Format("{0}.{1:D2}", metadata.hd_temp & ALARM_MAP, metadata.hd_temp_fract * MAX_PROGRESS / 4);
+                        string hdd_temp_string = string.Format("{0}.{1:D2}", metadata.hd_temp & 0x7F, metadata.hd_temp_fract * 25);
                         if ((metadata.hd_temp & 128) > 0)
                         {
                             temp.FMT_HDDTemp = string.Format("-{0}° C", hdd_temp_string);

@@ -381,9 +381,9 @@ namespace Ui.SDK
                         LogStatusChangeHandler("CloseCurrentOpenSource() end", new EventArgs());
                     }
 
-                    // Waits MAX_PROGRESS (100) milliseconds after closing the sources, and only
-                    // when HDD sources existed.
-                    System.Threading.Thread.Sleep(MAX_PROGRESS);
+                    // Waits 100 milliseconds after closing the sources, and only when HDD sources
+                    // existed.
+                    System.Threading.Thread.Sleep(100);
                 }
             }
             catch (Exception ex)
@@ -554,10 +554,9 @@ namespace Ui.SDK
                     value.device = new DEVICE();
                     value.device.p2 = new P2();
                     value.device.p2.szUrl = device.Dvr.IP;
-                    // The port is capped at CHANNEL_MAP (0xFFFF = 65535) before the ushort cast.
-                    // The cap reuses that constant only as the ushort maximum; for example, 70000
-                    // becomes 65535 instead of wrapping around to 4464.
-                    value.device.p2.usWebPort = (ushort)Math.Min(CHANNEL_MAP, device.Dvr.Port);
+                    // The port is capped at the ushort maximum (65535) before the cast; for
+                    // example, 70000 becomes 65535 instead of wrapping around to 4464.
+                    value.device.p2.usWebPort = (ushort)Math.Min(ushort.MaxValue, device.Dvr.Port);
                     value.device.p2.szUID = device.Dvr.Username;
                     value.device.p2.szPWD = device.Dvr.Password;
                 }
