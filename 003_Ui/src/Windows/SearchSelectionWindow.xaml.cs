@@ -449,13 +449,13 @@ namespace Ui.Windows
                     Device d = Share.CreateLocalFileDevice(str);
                     // The last two arguments are the file count and the zero-based index of this
                     // file within the multi-file set.
-                    List<EVENT_T_P2> tmpList = SDKShell.OpenDeviceSearchEvent(d, convertStartTime, convertEndTime, 0x20000000, totalFounds, (found - 1));
+                    List<EVENT_T_P2> tmpList = SDKShell.OpenDeviceSearchEvent(d, convertStartTime, convertEndTime, SDKShell.SEARCH_SEGMENT, totalFounds, (found - 1));
                     arrays.AddRange(tmpList); 
                 }
             }
             else
             {
-                arrays = SDKShell.OpenDeviceSearchEvent(_Device, convertStartTime, convertEndTime, 0x20000000, 1, 0);
+                arrays = SDKShell.OpenDeviceSearchEvent(_Device, convertStartTime, convertEndTime, SDKShell.SEARCH_SEGMENT, 1, 0);
                 // In the single-device path the search is closed right after opening. The
                 // multi-file path does not close its per-file devices here.
                 SDKShell.CloseDeviceSearchEvent(_Device);
