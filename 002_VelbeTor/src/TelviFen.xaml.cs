@@ -43,7 +43,7 @@ namespace VelbeTor
         public bool IsCenterVehicle
         {
             get { return (bool)GetValue(IsCenterVehicleProperty); }
-            set { SetValue(IsCenterVehicleProperty, (bool)value); }
+            set { SetValue(IsCenterVehicleProperty, value); }
         }
 
         public static readonly DependencyProperty IsEditModeProperty =
@@ -51,7 +51,7 @@ namespace VelbeTor
         public bool IsEditMode
         {
             get { return (bool)GetValue(IsEditModeProperty); }
-            set { SetValue(IsEditModeProperty, (bool)value); }
+            set { SetValue(IsEditModeProperty, value); }
         }
 
         public static readonly DependencyProperty ZoomLevelProperty =
@@ -60,7 +60,7 @@ namespace VelbeTor
         public int ZoomLevel
         {
             get { return (int)GetValue(ZoomLevelProperty); }
-            set { SetValue(ZoomLevelProperty, (int)value); }
+            set { SetValue(ZoomLevelProperty, value); }
         }
         #endregion
 

@@ -152,10 +152,10 @@ namespace Ui
         /// </summary>
         internal const ushort RS_DETECT_COUNT		            = 3;			// 網路 debug 訊息連 SCC 次數
         internal const ushort RS_DETECT_TIME_MS		            = 5000;			// 每幾秒偵測一次
-        internal const int RS_DECODE_AUDIO			= (int)1;	            	// AUDIO decode code 要跟 將 RS_DECODE_AUDIO 設成 0
+        internal const int RS_DECODE_AUDIO			= 1;	            	// AUDIO decode code 要跟 將 RS_DECODE_AUDIO 設成 0
         internal const int RS_I_FRAME_ONLY			= 1;	                    // 遠端影像要讀取全部影像 ( I, P, B ), 要將 RS_I_FRAME_ONLY 設成 0
         internal const int RS_DEFAULT_SEARCH_TIME_HOUR   = 24;
-        internal const int RS_SLOW_PLAY			= (int)1;                       // 慢速播放(<0.125)設定   
+        internal const int RS_SLOW_PLAY			= 1;                       // 慢速播放(<0.125)設定   
         internal const int RS_HDD_LOAD_CURRENT_DAY  =1;                        //讀取典型的本機當天影像資訊
         internal const int RS_CPU_OVERLOAD = 90;
         internal const int RS_UI_DETECT_COUNT  = 3;                     //UI memory測試偵錯次數
