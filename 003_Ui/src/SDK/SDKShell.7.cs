@@ -266,29 +266,29 @@ namespace Ui.SDK
                                                     // temperature fractions in 1/4 steps, e.g. volt 12
                                                     // with fract 8 gives 12.50.
                                                     double sys_volt_range = gCommon.sys_volt + (gCommon.sys_volt_fract / 16.0);
-                                                    double sys_volt___new = double.Parse(sys_volt_range.ToString("0.00"));
+                                                    double sys_volt_rounded = double.Parse(sys_volt_range.ToString("0.00"));
 
                                                     double sys_temp = gCommon.sys_temp + (gCommon.sys_temp_fract / 4.0);
-                                                    double sys_temp___new = double.Parse(sys_temp.ToString("0.00"));
+                                                    double sys_temp_rounded = double.Parse(sys_temp.ToString("0.00"));
 
                                                     double hdd_temp = gCommon.hdd_temp + (gCommon.hdd_temp_fract / 4.0);
-                                                    double hdd_temp___new = double.Parse(hdd_temp.ToString("0.00"));
+                                                    double hdd_temp_rounded = double.Parse(hdd_temp.ToString("0.00"));
 
                                                     if (tempRange.DicSystemVoltRange.ContainsKey(new_time) == false)
                                                     {
-                                                        tempRange.DicSystemVoltRange.Add(new_time, sys_volt___new);
+                                                        tempRange.DicSystemVoltRange.Add(new_time, sys_volt_rounded);
                                                     }
 
                                                     if (tempRange.DicTemperatureRange.ContainsKey(TemperatureType.System) &&
                                                         tempRange.DicTemperatureRange[TemperatureType.System].ContainsKey(new_time) == false)
                                                     {
-                                                        tempRange.DicTemperatureRange[TemperatureType.System].Add(new_time, sys_temp___new);
+                                                        tempRange.DicTemperatureRange[TemperatureType.System].Add(new_time, sys_temp_rounded);
                                                     }
 
                                                     if (tempRange.DicTemperatureRange.ContainsKey(TemperatureType.HDD) &&
                                                         tempRange.DicTemperatureRange[TemperatureType.HDD].ContainsKey(new_time) == false)
                                                     {
-                                                        tempRange.DicTemperatureRange[TemperatureType.HDD].Add(new_time, hdd_temp___new);
+                                                        tempRange.DicTemperatureRange[TemperatureType.HDD].Add(new_time, hdd_temp_rounded);
                                                     }
 
                                                     Dictionary<InputsType, bool> dic_temp_inputs;
