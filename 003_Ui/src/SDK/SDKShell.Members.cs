@@ -40,7 +40,7 @@ namespace Ui.SDK
         }
 
         /// <summary>
-        /// The name SDKShell.5 gives ErrorHandling's handlers.
+        /// The name SDKShell.Archive.cs gives ErrorHandling's handlers.
         /// </summary>
         private static EventHandler ShellMessage
         {
@@ -48,7 +48,7 @@ namespace Ui.SDK
         }
 
         /// <summary>
-        /// The name SDKShell.5 gives OpenSourceResultStatus's handlers.
+        /// The name SDKShell.Archive.cs gives OpenSourceResultStatus's handlers.
         /// </summary>
         private static EventHandler ShellSourceInvalid
         {
@@ -314,7 +314,7 @@ namespace Ui.SDK
         {
             #region Event Fields
 
-            // Backing fields of the events declared in SDKShell.6.
+            // Backing fields of the events declared in SDKShell.StatusCallback.cs.
             private EventHandler _VideoTimeJumped;
             private EventHandler _HddReadSectorError;
             private EventHandler _DvrDisconnectEvent;
