@@ -15,7 +15,7 @@ using Ui.Data;
 using Ui.SDK;
 using Ui.Systems;
 using Ui.Windows;
-using VelbeTor;
+using MapControl;
 using UiToolkit.Windows;
 
 

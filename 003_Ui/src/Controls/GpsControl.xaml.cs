@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Ui.Data;
 using Ui.SDK;
-using VelbeTor;
+using MapControl;
 
 namespace Ui.Controls
 {
@@ -252,7 +252,7 @@ namespace Ui.Controls
             }
 
             // The map ignores every call until its page has loaded.
-            while (gMap.IsMapConnected && !gMap.IsTelviFenLoadCompleted && !_IsUnloaded && version == _RouteVersion)
+            while (gMap.IsMapConnected && !gMap.IsMapLoadCompleted && !_IsUnloaded && version == _RouteVersion)
             {
                 Thread.Sleep(10);
             }
@@ -351,7 +351,7 @@ namespace Ui.Controls
         /// </summary>
         private void PlaceCar(int timestamp, double lat, double lng)
         {
-            if (!gMap.IsMapConnected || !gMap.IsTelviFenLoadCompleted)
+            if (!gMap.IsMapConnected || !gMap.IsMapLoadCompleted)
             {
                 return;
             }
@@ -385,7 +385,7 @@ namespace Ui.Controls
 
         #region Map Event
 
-        private void GMap_EventMarkerClicked(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_EventMarkerClicked(object sender, GpsMap.GpsEventArgs e)
         {
             _PlaybackTime = Share.ConvertToDateTime(e.Timestamp);
             if (EventMarkerClickedEvent != null)
@@ -394,7 +394,7 @@ namespace Ui.Controls
             }
         }
 
-        private void GMap_EventPathClicked(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_EventPathClicked(object sender, GpsMap.GpsEventArgs e)
         {
             _PlaybackTime = Share.ConvertToDateTime(e.Timestamp);
             if (PathClickedEvent != null)
@@ -403,12 +403,12 @@ namespace Ui.Controls
             }
         }
 
-        private void GMap_MouseOver(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_MouseOver(object sender, GpsMap.GpsEventArgs e)
         {
             _IsMouseUsing = true;
         }
 
-        private void GMap_MouseOut(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_MouseOut(object sender, GpsMap.GpsEventArgs e)
         {
             _IsMouseUsing = false;
         }

@@ -10,7 +10,7 @@ using DataLayer.Entities;
 using DataLayer.Business;
 using Ui.Systems;
 using Ui.Properties;
-using VelbeTor;
+using MapControl;
 using UiToolkit.Windows;
 using System.Windows.Controls;
 
@@ -87,7 +87,7 @@ namespace Ui.Windows
         /// </summary>
         private void DrawRectangleOnMap(GpsRect gpsRect)
         {
-            while (!gMap.IsTelviFenLoadCompleted)
+            while (!gMap.IsMapLoadCompleted)
                 Thread.Sleep(10);
 
             Dispatcher.BeginInvoke(
@@ -194,7 +194,7 @@ namespace Ui.Windows
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void GMap_EventDrawingRectangle(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_EventDrawingRectangle(object sender, GpsMap.GpsEventArgs e)
         {
             double northWestLat, northWestLng, southEastLat, southEastLng;
             // While dragging, only the text boxes are updated. Nothing is stored until the drawing
@@ -213,7 +213,7 @@ namespace Ui.Windows
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void GMap_EventDrawRectangleFinished(object sender, TelviFen.GpsEventArgs e)
+        private void GMap_EventDrawRectangleFinished(object sender, GpsMap.GpsEventArgs e)
         {
             // A rectangle drawn while no area is selected is never saved.
             GpsRect row = listingDataView.View.CurrentItem as GpsRect;

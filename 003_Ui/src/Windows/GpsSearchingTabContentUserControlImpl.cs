@@ -6,7 +6,7 @@ using Ui.Systems;
 using Ui.Windows;
 using DataLayer.Entities;
 using System.Windows.Threading;
-using VelbeTor;
+using MapControl;
 
 namespace Ui.Windows
 {

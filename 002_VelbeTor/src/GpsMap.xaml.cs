@@ -8,15 +8,15 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.ComponentModel;
 
-namespace VelbeTor
+namespace MapControl
 {
     /// <summary>
-    /// TelviFen.xaml 的互動邏輯
+    /// GpsMap.xaml 的互動邏輯
     /// </summary>
-    public partial class TelviFen : UserControl
+    public partial class GpsMap : UserControl
     {
         public static readonly DependencyProperty IsCenterVehicleProperty =
-            DependencyProperty.Register("IsCenterVehicle", typeof(bool), typeof(TelviFen), new PropertyMetadata(false));
+            DependencyProperty.Register("IsCenterVehicle", typeof(bool), typeof(GpsMap), new PropertyMetadata(false));
         [Flags]
         enum InternetGetConnectedStateFlags
         {
@@ -47,7 +47,7 @@ namespace VelbeTor
         }
 
         public static readonly DependencyProperty IsEditModeProperty =
-            DependencyProperty.Register("IsEditMode", typeof(bool), typeof(TelviFen), new PropertyMetadata(false, new PropertyChangedCallback(OnEditModeChanged)));
+            DependencyProperty.Register("IsEditMode", typeof(bool), typeof(GpsMap), new PropertyMetadata(false, new PropertyChangedCallback(OnEditModeChanged)));
         public bool IsEditMode
         {
             get { return (bool)GetValue(IsEditModeProperty); }
@@ -55,7 +55,7 @@ namespace VelbeTor
         }
 
         public static readonly DependencyProperty ZoomLevelProperty =
-            DependencyProperty.Register("ZoomLevel", typeof(int), typeof(TelviFen), new PropertyMetadata(8, new PropertyChangedCallback(OnZoomLevelChanged)));
+            DependencyProperty.Register("ZoomLevel", typeof(int), typeof(GpsMap), new PropertyMetadata(8, new PropertyChangedCallback(OnZoomLevelChanged)));
 
         public int ZoomLevel
         {
@@ -185,14 +185,14 @@ namespace VelbeTor
 
         private ObjectForScriptingHelper helper;
         private bool _IsMapConnected = false;
-        private bool _IsTelviFenLoadCompleted = false;
+        private bool _IsMapLoadCompleted = false;
         #endregion
 
 
         /// <summary>
-        /// TelviFen Constructor
+        /// GpsMap Constructor
         /// </summary>
-        public TelviFen()
+        public GpsMap()
         {
             InitializeComponent();
             if (!DesignerProperties.GetIsInDesignMode(this))
@@ -241,7 +241,7 @@ namespace VelbeTor
                 }
                 catch (Exception Ex)
                 {
-                    Console.WriteLine("VelbeTor Exception: " + Ex.Message);
+                    Console.WriteLine("GpsMap Exception: " + Ex.Message);
                 }
             }
         }
@@ -264,15 +264,15 @@ namespace VelbeTor
         {
             get { return _IsMapConnected; }
         }
-        public bool IsTelviFenLoadCompleted
+        public bool IsMapLoadCompleted
         {
-            get { return _IsTelviFenLoadCompleted; }
+            get { return _IsMapLoadCompleted; }
         }
 
         /// <summary>
         /// 項解構函數釋放 WebBrowser 資源
         /// </summary>
-        private void VelbeTor_Unloaded(object sender, RoutedEventArgs e)
+        private void GpsMap_Unloaded(object sender, RoutedEventArgs e)
         {
             // Unloaded can be raised more than once; the null check stops a second Dispose, and
             // the null browser makes IsReadyToWork false from then on.
@@ -294,10 +294,10 @@ namespace VelbeTor
         /// <returns></returns>
         private bool IsReadyToWork()
         {
-            // Every map call is silently skipped until all three hold; _IsTelviFenLoadCompleted
+            // Every map call is silently skipped until all three hold; _IsMapLoadCompleted
             // becomes true only when the page calls IsInitialFinished(true) through the scripting
             // helper.
-            return (myBrowser != null && _IsMapConnected && _IsTelviFenLoadCompleted);
+            return (myBrowser != null && _IsMapConnected && _IsMapLoadCompleted);
         }
 
         /// <summary>
@@ -360,17 +360,17 @@ namespace VelbeTor
         /// </summary>
         private static void OnEditModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TelviFen telviFen = d as TelviFen;
+            GpsMap gpsMap = d as GpsMap;
             // Edit mode changes made before the page finishes loading are dropped, not replayed
             // once the page is ready.
-            if (!telviFen.IsReadyToWork())
+            if (!gpsMap.IsReadyToWork())
                 return;
 
             bool isEdit = (bool)e.NewValue;
             // The script call is queued on the Dispatcher instead of being run inside the
             // property-change callback.
-            telviFen.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new UiThreadDelegate(() => {
-                telviFen.myBrowser.InvokeScript("editModeChanged", new object[] { isEdit });
+            gpsMap.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new UiThreadDelegate(() => {
+                gpsMap.myBrowser.InvokeScript("editModeChanged", new object[] { isEdit });
             }));
         }
 
@@ -380,10 +380,10 @@ namespace VelbeTor
         /// </summary>
         private static void OnZoomLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TelviFen telviFen = d as TelviFen;
+            GpsMap gpsMap = d as GpsMap;
             // Zoom changes before the map is ready are not sent; the page is not brought in line
             // with the stored ZoomLevel later.
-            if (!telviFen.IsReadyToWork())
+            if (!gpsMap.IsReadyToWork())
                 return;
 
             int value = (int)e.NewValue;
@@ -394,7 +394,7 @@ namespace VelbeTor
             else if (value < 0)
                 value = 0;
 
-            telviFen.myBrowser.InvokeScript("setZoom", new object[] { value });
+            gpsMap.myBrowser.InvokeScript("setZoom", new object[] { value });
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace VelbeTor
         /// </summary>
         internal void IsInitialFinished(bool isInitialed)
         {
-            _IsTelviFenLoadCompleted = isInitialed;
+            _IsMapLoadCompleted = isInitialed;
         }
 
         #endregion 繪製封鎖區域-Rectangle  and  Marker Event
@@ -667,10 +667,10 @@ namespace VelbeTor
     [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
     public class ObjectForScriptingHelper
     {
-        TelviFen mExternalWPF;
+        GpsMap mExternalWPF;
 
         // Constructor
-        public ObjectForScriptingHelper(TelviFen w)
+        public ObjectForScriptingHelper(GpsMap w)
         {
             // Keeps the control that created it; callbacks from the page are routed to that
             // instance.
