@@ -143,7 +143,7 @@ namespace Ui
                 return;
             }
 
-            List<Device> devicesAtTheSameDisk = new List<Device>();
+            List<Device> devicesAtTheSameDisk;
 
             foreach (string key in dicDeviceList.Keys)
             {

@@ -254,9 +254,7 @@ namespace Ui
 
             try
             {
-                String directory = GetSnapshotPath();
-
-                String imagePath = directory;
+                String imagePath = GetSnapshotPath();
                 System.Drawing.Bitmap loadBitmap = new System.Drawing.Bitmap(memoryStream);
                 loadBitmap.Save(imagePath);
                 memoryStream.Close();
