@@ -177,8 +177,7 @@ namespace MapControl
 
         #region "Fields"
         /// <summary>
-        /// Upper limit for the zoom sent to the page; the lower limit is written as 0 in
-        /// OnZoomLevelChanged, not as MinZoomLevel.
+        /// Limits of the zoom sent to the page.
         /// </summary>
         private const int MaxZoomLevel = 17;
         private const int MinZoomLevel = 0;
@@ -391,8 +390,8 @@ namespace MapControl
             // the dependency property itself still holds the unclamped value.
             if (value > MaxZoomLevel)
                 value = MaxZoomLevel;
-            else if (value < 0)
-                value = 0;
+            else if (value < MinZoomLevel)
+                value = MinZoomLevel;
 
             gpsMap.myBrowser.InvokeScript("setZoom", new object[] { value });
         }

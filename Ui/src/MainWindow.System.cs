@@ -1004,7 +1004,7 @@ namespace Ui
             String osType = String.Empty;
             String osSp = String.Empty;
             // If the WMI query fails, this start value is what gets logged as the memory size.
-            Int32 osMem = INVALID_PLAY_TIME;
+            Int32 osMem = Int32.MinValue;
             String cpuInfo = String.Empty;
 
             try
