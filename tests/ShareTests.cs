@@ -103,6 +103,7 @@ namespace Tests
         [InlineData(AlarmEventType.ALARM_IN, 0u, "REAR LIGHT")]
         [InlineData(AlarmEventType.ALARM_IN, 3u, "RIGHT TURN")]
         [InlineData(AlarmEventType.META_INPUT, 8u, "")]
+        [InlineData(AlarmEventType.ALARM_IN, uint.MaxValue, "")]
         [InlineData(AlarmEventType.META_SPEED, 0u, "SPEED")]
         [InlineData((AlarmEventType)99, 0u, "")]
         public void AlarmLabelsNameTheBusInputs(AlarmEventType type, uint ext, string expected)
@@ -172,7 +173,7 @@ namespace Tests
         }
 
         [Fact]
-        public void VehicleFilesAreChosenByTheDayOfMonthOfStartOrEnd()
+        public void VehicleFilesAreChosenByTheDaysFromStartToEnd()
         {
             var files = new SortedDictionary<DateTime, Dictionary<string, MultiFileChild>>
             {
@@ -183,7 +184,8 @@ namespace Tests
             };
             Device vehicle = new Device(new MultiFile { Name = "BUS12", DicMultiFileChildList = files });
 
-            Assert.Equal(new[] { "d.bwv", "b.bwv", "c.bwv" }, Share.GetMultiFileDeviceValidFileList(vehicle, new DateTime(2024, 5, 7, 8, 0, 0), new DateTime(2024, 5, 7, 9, 0, 0)));
+            Assert.Equal(new[] { "b.bwv", "c.bwv" }, Share.GetMultiFileDeviceValidFileList(vehicle, new DateTime(2024, 5, 7, 8, 0, 0), new DateTime(2024, 5, 7, 9, 0, 0)));
+            Assert.Equal(new[] { "a.bwv", "b.bwv", "c.bwv", "e.bwv" }, Share.GetMultiFileDeviceValidFileList(vehicle, new DateTime(2024, 5, 6, 8, 0, 0), new DateTime(2024, 5, 8, 9, 0, 0)));
             Assert.Empty(Share.GetMultiFileDeviceValidFileList(Share.CreateLocalFileDevice("/video/a.bwv"), DateTime.Today, DateTime.Today));
             Assert.Empty(Share.GetMultiFileDeviceValidFileList(null, DateTime.Today, DateTime.Today));
         }

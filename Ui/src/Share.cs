@@ -557,7 +557,7 @@ namespace Ui
                     // label empty.
                     uint ExtInputIndex = evtExt + 20;
                     if (Ui.SDK.SDKShell._InputNameList != null &&
-                        index < Ui.SDK.SDKShell._InputNameList.Count &&
+                        evtExt < Ui.SDK.SDKShell._InputNameList.Count &&
                         Ui.SDK.SDKShell._InputNameList[index] != string.Empty)
                     {
                         str = Ui.SDK.SDKShell._InputNameList[index];
@@ -873,9 +873,8 @@ namespace Ui
         }
 
         /// <summary>
-        /// Collects the child file paths whose index date falls on the same day-of-month as the
-        /// start or end time. Only Day is compared, so files from other months or years with that
-        /// day number also match.
+        /// Collects the child file paths whose index date falls on a day from the start time's
+        /// through the end time's.
         /// </summary>
         public static List<string> GetMultiFileDeviceValidFileList(Device vDevice, DateTime startTime, DateTime endTime)
         {
@@ -888,8 +887,8 @@ namespace Ui
             SortedDictionary<DateTime, Dictionary<string, MultiFileChild>> dicFileIndex = vDevice.MultiFile.DicMultiFileChildList;
             foreach (DateTime key in dicFileIndex.Keys)
             {
-                if (key.Day == startTime.Day ||
-                    key.Day == endTime.Day)
+                if (key.Date >= startTime.Date &&
+                    key.Date <= endTime.Date)
                 {
                     Dictionary<string, MultiFileChild> fileList = dicFileIndex[key];
                     lstFilePath.AddRange(fileList.Keys);
