@@ -568,7 +568,7 @@ namespace Ui
                 uint wEventType = 536871039u;
                 barEventList = SDKShell.OpenDeviceSearchEvent(device, searchStartTime, searchEndTime, wEventType, OpenDeviceCount, OpenDeviceCount - 1);
                 Dictionary<bool, object> dicAlarmEventList = ResetSearchEventList(wEventType >= 536870912u, barEventList, alarmEventList, searchStartTime, searchEndTime, false);
-                _AllAlarmSegmentList.Clear();
+                _AllAlarmSegmentList?.Clear();
                 _AllAlarmSegmentList = dicAlarmEventList.ContainsKey(false) ? dicAlarmEventList[false] as List<ALARM_SEGMENT> : null;
             }
             #endregion
@@ -663,8 +663,8 @@ namespace Ui
                 // Otherwise segments for the slider are built from barEventList and clipped to the
                 // bar range.
                 Dictionary<bool, object> dicTimeBarNormalAlarmSegmentList = ResetSearchEventList((eventMask >= 536870912u), barEventList, alarmEventList, nBarStartTime, nBarEndTime, isPanicVideoIgnore);
-                List<NORMAL_SEGMENT> barNormalSegmentList = dicTreeNormalAlarmSegmentList.ContainsKey(true) ? dicTimeBarNormalAlarmSegmentList[true] as List<NORMAL_SEGMENT> : null;
-                List<ALARM_SEGMENT> barAlarmSegmentList = dicTreeNormalAlarmSegmentList.ContainsKey(false) ? dicTimeBarNormalAlarmSegmentList[false] as List<ALARM_SEGMENT> : null;
+                List<NORMAL_SEGMENT> barNormalSegmentList = dicTimeBarNormalAlarmSegmentList.ContainsKey(true) ? dicTimeBarNormalAlarmSegmentList[true] as List<NORMAL_SEGMENT> : null;
+                List<ALARM_SEGMENT> barAlarmSegmentList = dicTimeBarNormalAlarmSegmentList.ContainsKey(false) ? dicTimeBarNormalAlarmSegmentList[false] as List<ALARM_SEGMENT> : null;
 
                 if (barNormalSegmentList != null)
                     timeBarNormalSegmentList.AddRange(barNormalSegmentList);

@@ -76,7 +76,9 @@ namespace Ui
                     outTime = ((DISKMAP_T_P2)outDayButton.Tag).nEndTime;
                     if (isDiffDay)
                     {
-                        treeStartTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(inDateTime).Tag).nStartTime;
+                        // A start day that has no recording, or no button in the shown month,
+                        // starts at its own midnight.
+                        treeStartTime = calendarPlay.FindDayButtonFromDay(inDateTime)?.Tag is DISKMAP_T_P2 inDayDiskmap ? inDayDiskmap.nStartTime : Share.ConvertToTimeStamp(inDateTime);
                         treeEndTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(outDateTime).Tag).nEndTime;
                     }
                     else
@@ -117,8 +119,9 @@ namespace Ui
             if (isDiffDay)
             {
                 ResetPlaybackCalendarSelectedDatesMethod(inDateTime, outDateTime);
-                inTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(inDateTime).Tag).nStartTime;
-                outTime = ((DISKMAP_T_P2)calendarPlay.FindDayButtonFromDay(outDateTime).Tag).nEndTime;
+                // A day with no recording or no shown button spans its whole day.
+                inTime = calendarPlay.FindDayButtonFromDay(inDateTime)?.Tag is DISKMAP_T_P2 firstDayDiskmap ? firstDayDiskmap.nStartTime : Share.ConvertToTimeStamp(inDateTime);
+                outTime = calendarPlay.FindDayButtonFromDay(outDateTime)?.Tag is DISKMAP_T_P2 lastDayDiskmap ? lastDayDiskmap.nEndTime : Share.ConvertToTimeStamp(outDateTime.AddDays(1).AddSeconds(-1));
                 AsnycAddEventListOfPreviousDays addList = new AsnycAddEventListOfPreviousDays(AddEventListOfPreviousDays);
                 addList.BeginInvoke(device, SDKShell.SEARCH_SEGMENT, inTime, outTime, null, null);
             }
@@ -288,9 +291,11 @@ namespace Ui
             DateTime dateTime1 = inTime;
             outTime = inTime.AddDays(1).AddSeconds(-1);
             CalendarDayButton dayButton = calendarPlay.FindDayButtonFromDay(inTime);
-            // Polls every 50 ms until the calendar has produced a button for the day.
+            // Polls every 50 ms until the calendar has produced a button for the day. This runs on
+            // the calendar's dispatcher, so the queued calendar work is let run between polls.
             while (dayButton == null)
             {
+                Dispatcher.Invoke(DispatcherPriority.Background, new GeneralVoidDelegate(delegate() { }));
                 Thread.Sleep(50);
                 dayButton = calendarPlay.FindDayButtonFromDay(inTime);
             }
@@ -589,17 +594,20 @@ namespace Ui
             }
             eventTime = DateTime.MinValue;
             _GetEventTimeTimer.Interval = new TimeSpan(0, 0, 0, 0, 10);
-            _GetEventTimeTimer.Tick += delegate(object sender, EventArgs e)
+            EventHandler getEventTime = null;
+            getEventTime = delegate(object sender, EventArgs e)
             {
                 // DateTime.MinValue means no time has been found yet. Any other value, or null,
-                // ends the polling.
+                // ends the polling, and the handler leaves the shared timer.
                 if (eventTime == null || eventTime != DateTime.MinValue)
                 {
                     _GetEventTimeTimer.Stop();
+                    _GetEventTimeTimer.Tick -= getEventTime;
                     return;
                 }
                 eventTime = GetEventTime();
             };
+            _GetEventTimeTimer.Tick += getEventTime;
             _GetEventTimeTimer.Start();
             while (eventTime != null && eventTime == DateTime.MinValue)
             {
