@@ -535,11 +535,11 @@ namespace Ui
 
             bool isOnline = false;
 
-            // A device counts as online if any connection handle's IP list contains its IP.
+            // A device counts as online if any connection handle's IP is its IP.
             lock (this._OnlineDeviceList)
             foreach (uint handle in this._OnlineDeviceList.Keys)
             {
-                if (this._OnlineDeviceList[handle].Contains(device.Dvr.IP))
+                if (this._OnlineDeviceList[handle] == device.Dvr.IP)
                 {
                     isOnline = true;
                     break;

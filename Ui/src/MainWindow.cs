@@ -218,9 +218,8 @@ namespace Ui
 					lock (_OnlineDeviceList)
 					foreach (UInt32 uID in _OnlineDeviceList.Keys)
 					{
-						// Online status is matched by substring of the discovered IP string, not
-						// by equality.
-						if (device != null && _OnlineDeviceList[uID].Contains(device.Dvr.IP))
+						// Online status is matched by the discovered IP string itself.
+						if (device != null && _OnlineDeviceList[uID] == device.Dvr.IP)
 						{
 							isOnline = true;
 							break;
@@ -257,7 +256,7 @@ namespace Ui
 					lock (_OnlineDeviceList)
 					foreach (UInt32 uID in _OnlineDeviceList.Keys)
 					{
-						if (device != null && _OnlineDeviceList[uID].Contains(device.Dvr.IP))
+						if (device != null && _OnlineDeviceList[uID] == device.Dvr.IP)
 						{
 							isOnline = true;
 							break;

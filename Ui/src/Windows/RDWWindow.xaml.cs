@@ -91,8 +91,9 @@ namespace Ui.Windows
             {
                 if (drive.DriveType == DriveType.Removable)
                 {
-                    // Drive A: is skipped even when it reports as removable.
-                    if (drive.RootDirectory.Name != "A:\\")
+                    // Drive A: is skipped even when it reports as removable, and so is a drive
+                    // that is not ready, such as an empty card reader slot.
+                    if (drive.RootDirectory.Name != "A:\\" && drive.IsReady)
                     {
                         // DriveInfo root names are unique, so Add does not see duplicate keys
                         // here.
@@ -350,9 +351,8 @@ namespace Ui.Windows
             openFile.RestoreDirectory = true;
             openFile.Filter = "VALRADOR WATCH BUS VIDEO (*.bwv)|*.bwv|All Files (*.*)|*.*";
             
-            // This reads SelectedValue without a null check, so a drive must be selected before
-            // Browse.
-            string bwvRootFolder = string.Format(@"{0}\BUS-WATCH VIDEO\", cmbRemovable.SelectedValue.ToString());
+            // With no drive selected, the dialog opens in its own start folder.
+            string bwvRootFolder = cmbRemovable.SelectedValue == null ? null : string.Format(@"{0}\BUS-WATCH VIDEO\", cmbRemovable.SelectedValue.ToString());
             if (!String.IsNullOrEmpty(bwvRootFolder))
             {
                 openFile.InitialDirectory = bwvRootFolder;
